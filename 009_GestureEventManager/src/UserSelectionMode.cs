@@ -1,0 +1,12 @@
+namespace GestureEventManager
+{
+    /// <summary>
+    /// SelectAndUnselect also allows clearing a selection, while Select only sets it.
+    /// </summary>
+    public enum UserSelectionMode
+    {
+        None,
+        Select,
+        SelectAndUnselect
+    }
+}
