@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 
 using System.Windows.Media.Animation;
 
-using SmartPanel.Resources;
 
 
 namespace SmartPanel
