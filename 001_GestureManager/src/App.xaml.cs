@@ -199,6 +199,13 @@ namespace GestureManager
 
 			//Register the messages that we use to communicate with other apps.
 			tickWindowMessageID = RegisterWindowMessage("SR_Alririo Ring.exe_Message");
+			activateKeyboardWindowMessageID = RegisterWindowMessage("SRActivateKeyboard");
+			hideKeyboardWindowMessageID = RegisterWindowMessage("SRHideKeyboard");
+
+			weAreAliveTimer = new DispatcherTimer();
+			weAreAliveTimer.Interval = TimeSpan.FromSeconds(5);
+			weAreAliveTimer.Tick += weAreAliveTick;
+			weAreAliveTimer.Start();
 
 			//Create a window to listen to messages from other SR processes
 			messageWindow = new MessageRxWindow();
@@ -408,6 +415,11 @@ namespace GestureManager
 
 		private void Application_Exit(object sender, ExitEventArgs e)
 		{
+			// A second copy shut down before it made the message window, the tray or the engine.
+			if (messageWindow == null)
+			{
+				return;
+			}
 			TrayController.Instance.Dispose();
 			TouchEngineManager.Instance.UnloadAllandReload(true);
 			TouchEngineManager.Instance.Dispose();

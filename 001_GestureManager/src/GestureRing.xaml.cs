@@ -12,6 +12,7 @@ using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using System.IO;
 using GestureManager.Resources;
+using Point = System.Windows.Point;
 
 namespace GestureManager
 {
@@ -113,6 +114,11 @@ namespace GestureManager
             // Positions are computed from GRingGrid.ActualWidth. LayoutRoot is Hidden, not
             // Collapsed, so the grid has already been measured by Loaded.
             MakeCustomerConfiguredRingAppLaunchButtons();
+
+            // The gesture area in the middle of the ring; CheckHandleGesture claims gestures that
+            // start on it.
+            GestureEllipse.Width = App.my_SettingClass.GestureRingEllipseHeightWidth;
+            GestureEllipse.Height = App.my_SettingClass.GestureRingEllipseHeightWidth;
 
             GesturePathOutside.PathBackground.Stretch = Stretch.Fill;
 

@@ -17,6 +17,8 @@ namespace GestureManager
     using System.Windows.Forms;
 
     using GestureManager.Resources;
+    using MyWindowMessage;
+    using Point = System.Windows.Point;
 
     /// <summary>
     /// Process-wide singleton that receives touch-engine callbacks while no ring is shown;
@@ -48,6 +50,12 @@ namespace GestureManager
             this.checkWHTimer = new System.Windows.Threading.DispatcherTimer();
             this.checkWHTimer.Interval = System.TimeSpan.FromSeconds(2.5);
             this.checkWHTimer.Tick += new System.EventHandler(this.checkWHTimer_Tick);
+            Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
+
+            this.checkKBTimer = new System.Windows.Threading.DispatcherTimer();
+            this.checkKBTimer.Interval = System.TimeSpan.FromSeconds(1);
+            this.checkKBTimer.Tick += new System.EventHandler(this.checkKBTimer_Tick);
+            this.checkKBTimer.Start();
         }
 
         public static TrayController Instance
@@ -73,6 +81,12 @@ namespace GestureManager
             }
             set
             {
+                // The tray icon and its menu are made on the first assignment.
+                if (notifyIcon == null)
+                {
+                    SetUpContextMenu();
+                }
+                notifyIcon.Visible = value;
             }
         }
 
@@ -276,10 +290,14 @@ namespace GestureManager
             // Set last; only Hide clears it, so HideGestureRingWindow on its own leaves later
             // grabs blocked.
             TouchEngineManager.Instance.bARShown = true;
+
+            CheckWindowOpsForHideMenuItem();
         }
 
         private void SystemEvents_UserPreferenceChanged(object sender, Microsoft.Win32.UserPreferenceChangedEventArgs e)
         {
+            // A resize or rotation is checked once the display has settled.
+            checkWHTimer.Start();
         }
 
         public void HideGestureRingWindow()
@@ -363,7 +381,7 @@ namespace GestureManager
             // Starts disabled; checkKBTimer_Tick turns it on once CheckWindowOpsForHideMenuItem
             // has armed it.
             this.hideMenuItem.Enabled = false;
-            this.notifyIcon.ContextMenuStrip.Items.AddRange(new ToolStripItem[] { this.showGestureRingMenuItem });
+            this.notifyIcon.ContextMenuStrip.Items.AddRange(new ToolStripItem[] { this.showGestureRingMenuItem, this.hideMenuItem, this.exitMenuItem });
 
         }
 

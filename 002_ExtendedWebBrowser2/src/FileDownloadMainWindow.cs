@@ -222,11 +222,11 @@ namespace ExtendedWebBrowser2 {
         /// <returns>
         /// return a interface pointer, all operations to the new dwonloader are based on it. 
         /// </returns>
-        public FileDownloader.IDownloadManager AddItem() {
+        public FileDownloader.IWebBrowserDownloadManager AddItem() {
             return manager2.AddOneDownloader();
         }
 
-        public FileDownloader.IDownloadManager AddItem(string url) {
+        public FileDownloader.IWebBrowserDownloadManager AddItem(string url) {
             return manager2.AddOneDownloader(url);
         }
 

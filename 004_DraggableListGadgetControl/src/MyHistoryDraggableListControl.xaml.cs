@@ -359,8 +359,8 @@ namespace DraggableListGadgetControl
         }
 
         /// <summary>
-        /// Gadgets are appended at iLastIndex, so the slider order follows m_HistoryList. They are
-        /// also kept in m_HistoryGadgetTmp for the mouse-up reset.
+        /// Gadgets are appended at the end (index Count), so the slider order follows m_HistoryList,
+        /// newest first. They are also kept in m_HistoryGadgetTmp for the mouse-up reset.
         /// </summary>
         private void AddHistoryImageIntoDL(CWebBrowserTag _SnapshotInfo, ImageBrush imageBrush)
         {
@@ -370,7 +370,7 @@ namespace DraggableListGadgetControl
           MyHistoryGadget.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(m_MyHistoryGadget_PreviewMouseLeftButtonDown);
           MyHistoryGadget.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(m_MyHistoryGadget_PreviewMouseLeftButtonUp);
           MyHistoryGadget.MouseMove += new MouseEventHandler(m_MyHistoryGadget_MouseMove);
-          pictureSlider.add_at(pictureSlider.iLastIndex, MyHistoryGadget);
+          pictureSlider.add_at(pictureSlider.Count, MyHistoryGadget);
         }
 
 				private Point m_pMouseStartPoint = new Point();
@@ -671,6 +671,9 @@ namespace DraggableListGadgetControl
 					bool Created;
 					mWebHistoryXMLForBrowserMutex = new Mutex(false, @"Global\" + System.Environment.UserName + " HistoryXMLForBrowser", out Created);					
 					List<CWebBrowserTag> MyBrowserHistoryList = new List<CWebBrowserTag>();					
+					// The URL list is refilled with the entries read here, so it stays in step with the
+					// returned list that the callers store in m_HistoryInfoXMLForBrowserList.
+					m_HistoryXMLForBrowserList.Clear();
 					XmlTextReader textReader = null;
 					try
 					{
@@ -701,6 +704,11 @@ namespace DraggableListGadgetControl
 														MyBrowserHistoryList.Add(Tmp);
 													}
 												}
+											}
+											// An entry the filter drops takes its URL out of the URL list again.
+											if (m_HistoryXMLForBrowserList.Count > MyBrowserHistoryList.Count)
+											{
+												m_HistoryXMLForBrowserList.RemoveAt(m_HistoryXMLForBrowserList.Count - 1);
 											}
                     }
 										break;

@@ -183,7 +183,7 @@ namespace SharedUtilities
                     tmpElement.SetAttribute("ScrollLeft", cData.scrollLeft.ToString());
                     tmpElement.SetAttribute("ScrollTop", cData.scrollTop.ToString());
                     tmpElement.SetAttribute("ZoomLevel", cData.zoomLevel.ToString());
-                    tmpElement.SetAttribute("Title", cData.TitleProperty.ToString());
+                    tmpElement.SetAttribute("Title", cData.TitleProperty ?? string.Empty);
                     clipElement.AppendChild(tmpElement);
 
                     // Window attribute

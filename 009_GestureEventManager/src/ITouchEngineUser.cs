@@ -1,5 +1,6 @@
 using Intel.TouchLib_Shim;
 using System.Windows;
+using Point = System.Windows.Point;
 
 namespace GestureEventManager
 {
@@ -11,7 +12,9 @@ namespace GestureEventManager
         Custom,
         BuiltIn,
         Record,
-        GrabOnly
+        GrabOnly,
+        RecognizeAndRecord,
+        Branch
     }
 
     public interface ITouchEngineUser

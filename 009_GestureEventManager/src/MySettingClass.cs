@@ -622,5 +622,169 @@ namespace GestureEventManager
                 }
             }
         }
+
+        /// <summary>
+        /// Layout numbers the gesture ring scales by the DPI ratio; they start at 1.0 like the values
+        /// above.
+        /// </summary>
+        private double strokethickness = 1.0, buttonminwidth = 1.0, gestureringrotatetransformcenterxy = 1.0, gestureringellipseheightwidth = 1.0, gestureringheightwidth = 1.0
+            , gestureringexpandscaletransformcenterxy = 1.0, gestureringexpandgridheightwidth = 1.0, wholewidth = 1.0, wholeheight = 1.0, textfontsizegesturefeedback = 1.0
+            , textfontsize = 1.0, textfontsizesubtitle = 1.0, textfontsizetitle = 1.0;
+        public double StrokeThickness
+        {
+            get { return strokethickness; }
+            set
+            {
+                if (value != strokethickness)
+                {
+                    strokethickness = value;
+                }
+            }
+        }
+        public double Button_MinWidth
+        {
+            get { return buttonminwidth; }
+            set
+            {
+                if (value != buttonminwidth)
+                {
+                    buttonminwidth = value;
+                }
+            }
+        }
+        public double GestureRingRotateTransformCenterXY
+        {
+            get { return gestureringrotatetransformcenterxy; }
+            set
+            {
+                if (value != gestureringrotatetransformcenterxy)
+                {
+                    gestureringrotatetransformcenterxy = value;
+                }
+            }
+        }
+        public double GestureRingEllipseHeightWidth
+        {
+            get { return gestureringellipseheightwidth; }
+            set
+            {
+                if (value != gestureringellipseheightwidth)
+                {
+                    gestureringellipseheightwidth = value;
+                }
+            }
+        }
+        public double GestureRingHeightWidth
+        {
+            get { return gestureringheightwidth; }
+            set
+            {
+                if (value != gestureringheightwidth)
+                {
+                    gestureringheightwidth = value;
+                }
+            }
+        }
+        public double GestureRingExpandScaleTransformCenterXY
+        {
+            get { return gestureringexpandscaletransformcenterxy; }
+            set
+            {
+                if (value != gestureringexpandscaletransformcenterxy)
+                {
+                    gestureringexpandscaletransformcenterxy = value;
+                }
+            }
+        }
+        public double GestureRingExpandGridHeightWidth
+        {
+            get { return gestureringexpandgridheightwidth; }
+            set
+            {
+                if (value != gestureringexpandgridheightwidth)
+                {
+                    gestureringexpandgridheightwidth = value;
+                }
+            }
+        }
+        public double WholeWidth
+        {
+            get { return wholewidth; }
+            set
+            {
+                if (value != wholewidth)
+                {
+                    wholewidth = value;
+                }
+            }
+        }
+        public double WholeHeight
+        {
+            get { return wholeheight; }
+            set
+            {
+                if (value != wholeheight)
+                {
+                    wholeheight = value;
+                }
+            }
+        }
+        public double Text_FontSize_GestureFeedback
+        {
+            get { return textfontsizegesturefeedback; }
+            set
+            {
+                if (value != textfontsizegesturefeedback)
+                {
+                    textfontsizegesturefeedback = value;
+                }
+            }
+        }
+        public double Text_FontSize
+        {
+            get { return textfontsize; }
+            set
+            {
+                if (value != textfontsize)
+                {
+                    textfontsize = value;
+                }
+            }
+        }
+        public double Text_FontSize_SubTitle
+        {
+            get { return textfontsizesubtitle; }
+            set
+            {
+                if (value != textfontsizesubtitle)
+                {
+                    textfontsizesubtitle = value;
+                }
+            }
+        }
+        public double Text_FontSize_Title
+        {
+            get { return textfontsizetitle; }
+            set
+            {
+                if (value != textfontsizetitle)
+                {
+                    textfontsizetitle = value;
+                }
+            }
+        }
+
+        private Thickness marginslidecanvas = new Thickness(1.0);
+        public Thickness Margin_SlideCanvas
+        {
+            get { return marginslidecanvas; }
+            set
+            {
+                if (value != marginslidecanvas)
+                {
+                    marginslidecanvas = value;
+                }
+            }
+        }
     }
 }

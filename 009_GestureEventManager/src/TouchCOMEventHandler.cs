@@ -27,8 +27,9 @@ namespace GestureEventManager
 
         public bool ReceiveGesture(GestureReport report)
         {
-             // Returning false means gesture reports are not consumed here.
-             return false;
+             // The manager hands the report to the current touch engine user; true means it was
+             // consumed.
+             return touchEngineManager.ReceiveGesture(report);
         }
 
         public void ReceiveNewFrame(bool bRaw, FrameData frame) { }

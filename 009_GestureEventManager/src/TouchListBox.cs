@@ -23,11 +23,11 @@ namespace GestureEventManager
         /// </summary>
         public TouchListBox()
         {
-            // The relative URI is resolved against the application package, so the style file must
-            // ship at this path.
+            // The style ships in this assembly; a bare relative URI would be looked up in the
+            // program's assembly instead.
             this.Resources.MergedDictionaries.Add(new ResourceDictionary()
             {
-                Source = new Uri("TouchControls/TouchListBoxStyle.xaml", UriKind.Relative)
+                Source = new Uri("/GestureEventManager;component/TouchControls/TouchListBoxStyle.xaml", UriKind.Relative)
             });
         }
 

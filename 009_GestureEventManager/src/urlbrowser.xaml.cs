@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.IO;
-using GestureEventManager.Win32INI;
+using GestureEventManager.EventUI;
 using MyWindowMessage;
 using GestureEventManager.Resources;
 using System.Windows.Threading;

@@ -18,6 +18,7 @@ namespace ListBoxControl3D
     using Windows7.Multitouch.Handler;
     using Windows7.Multitouch.Manipulation;
     using Windows7.Multitouch.WPF;
+    using PrireTro;
     
     public partial class ListBox3D_H : UserControl
     {
@@ -212,21 +213,10 @@ namespace ListBoxControl3D
             SetProp(GetHandleFromWPFElement(u as FrameworkElement), "MicrosoftTabletPenServiceProperty", new IntPtr(0x1000000));
         }
 
-        // Get the Windows handle for a WPF element
+        // Get the Windows handle for a WPF element (PrireTro's extension holds the one copy)
         public static IntPtr GetHandleFromWPFElement(FrameworkElement inElement)
         {
-            try
-            {
-                HwndSource source = PresentationSource.FromVisual(inElement) as HwndSource;
-                if (source != null)
-                    return source.Handle;
-                else
-                    return IntPtr.Zero;
-            }
-            catch
-            {
-                return IntPtr.Zero;
-            }
+            return inElement.GetHandleFromWPFElement();
         }
 
         /// <summary>
@@ -1231,6 +1221,17 @@ namespace ListBoxControl3D
                     return controlVisualGroup.Children.Count - 1;
                 }
                 return 0;
+            }
+        }
+        
+        /// <summary>
+        /// True for the two-row layout, where item i sits in row i % 2, column i / 2.
+        /// </summary>
+        public bool bIs2Column
+        {
+            get
+            {
+                return !b1Column;
             }
         }
         

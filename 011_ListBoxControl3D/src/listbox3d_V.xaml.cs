@@ -504,10 +504,10 @@ namespace ListBoxControl3D
             double move = -(curMouse.Y - preMouse.Y);
             move = move * orthoCamera.Width / this.listViewport.ActualWidth * 15;
             // headBound is still the drag value here. A fling that would carry the index from at
-            // or above headBound to below it stops at headBound.
-            if (this.ScrollFirstIndex + move < headBound && this.ScrollFirstIndex >= headBound)
+            // or above the head limit -headBound to below it stops at -headBound.
+            if (this.ScrollFirstIndex + move < -headBound && this.ScrollFirstIndex >= -headBound)
             {
-                move = headBound - ScrollFirstIndex;
+                move = -headBound - ScrollFirstIndex;
             }
 
             ScrollFirstIndex += move;

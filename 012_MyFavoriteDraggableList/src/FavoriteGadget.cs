@@ -149,6 +149,10 @@ namespace MyFavoriteDraggableList
             this.DragEnter += new DragEventHandler(FavoriteGadget_DragEnter);
             this.DragLeave += new DragEventHandler(FavoriteGadget_DragLeave);
             this.Drop += new DragEventHandler(FavoriteGadget_Drop1);
+            // Drop1 raises ChangeFavoriteOrder2 (the list's one-step swap), Drop raises
+            // ChangeFavoriteOrder and ChangeFavoriteOrder_Row_1 (the row and column reorder); each
+            // list subscribes to one kind.
+            this.Drop += new DragEventHandler(FavoriteGadget_Drop);
 
             AddAsHomePageImage.MouseLeftButtonDown += new MouseButtonEventHandler(AddAsHomePageImage_MouseLeftButtonDown);
             AddAsHomePageImage.MouseLeftButtonUp += new MouseButtonEventHandler(AddAsHomePageImage_MouseLeftButtonUp);

@@ -452,6 +452,8 @@ namespace MyFavoriteDraggableList
             // inserting at 2 gives [B,C,A]. With C dropped on A: index 0, then [A,B], then
             // [C,A,B].
             pictureSlider.RemoveAndAdd(DropTo, DropFrom);
+            foreach (FavoriteGadget m_MyFavoriteGadget in m_FavoriteOrder)
+                SetFavoriteGadgetPosition(m_MyFavoriteGadget);
             
             int iRelaceIndex = m_FavoriteOrder.IndexOf(DropTo);
             m_FavoriteOrder.Remove(DropFrom);
@@ -598,8 +600,10 @@ namespace MyFavoriteDraggableList
                 if (gadget == null)
                     return;
 
-                // If m_Window is null, the DragScope from an earlier drag is reused. With no
-                // DragScope at all, no drag starts.
+                // Unless the host set another window, the drag runs over the window that holds
+                // this list.
+                if (m_Window == null)
+                    m_Window = Window.GetWindow(this);
                 if (m_Window != null)
                     DragScope = m_Window.Content as FrameworkElement;
 
@@ -890,6 +894,7 @@ namespace MyFavoriteDraggableList
                 FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(fAVORITE_PATH_TYPE, FavoriteTitle, favoritePath, sGetURL, _homepageGUID);
                 m_MyFavoriteGadget.bResetTitleLocation = bNeedSetTitleLocation;
                 pictureSlider.add(m_MyFavoriteGadget);
+                SetFavoriteGadgetPosition(m_MyFavoriteGadget);
                 if (!m_FavoriteGadgetTmp.Contains(m_MyFavoriteGadget))
                     m_FavoriteGadgetTmp.Add(m_MyFavoriteGadget);
                 
@@ -924,6 +929,7 @@ namespace MyFavoriteDraggableList
                 FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(fAVORITE_PATH_TYPE, FavoriteTitle, favoritePath, sGetURL, _homepageGUID, true);
                 m_MyFavoriteGadget.bResetTitleLocation = bNeedSetTitleLocation;
                 pictureSlider.add(m_MyFavoriteGadget);
+                SetFavoriteGadgetPosition(m_MyFavoriteGadget);
                 if (!m_FavoriteGadgetTmp.Contains(m_MyFavoriteGadget))
                     m_FavoriteGadgetTmp.Add(m_MyFavoriteGadget);
 
@@ -932,6 +938,25 @@ namespace MyFavoriteDraggableList
                 m_MyFavoriteGadget.MouseMove += new MouseEventHandler(m_MyFavoriteGadget_MouseMove);
 
                 m_FavoriteOrder.Add(m_MyFavoriteGadget);
+            }
+        }
+
+        /// <summary>
+        /// Sets the tile's grid position from its place on the strip: row i % 2, column i / 2 on
+        /// the two-row strip; row 0, column i on the one-row strip.
+        /// </summary>
+        private void SetFavoriteGadgetPosition(FavoriteGadget m_MyFavoriteGadget)
+        {
+            int index = pictureSlider.IndexOf(m_MyFavoriteGadget);
+            if (pictureSlider.bIs2Column)
+            {
+                m_MyFavoriteGadget.m_Row = index % 2;
+                m_MyFavoriteGadget.m_Column = index / 2;
+            }
+            else
+            {
+                m_MyFavoriteGadget.m_Row = 0;
+                m_MyFavoriteGadget.m_Column = index;
             }
         }
 

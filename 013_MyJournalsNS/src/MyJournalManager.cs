@@ -28,7 +28,7 @@ namespace MyJournalsNS
         private List<JournalData> _journalList = new List<JournalData>();
         private Dictionary<string, JournalData> _journalDictionary = new Dictionary<string, JournalData>();
         private bool loaded = false;
-        private MyJournalXML myJournalXMLManager = new MyJournalXML();
+        private MyJournalXML myJournalXMLManager = new MyJournalXML(WCConstant.AppDirWebClip + "MyJournal.xml", new string[0]);
 
         private JournalData _activeJournal = null;
 

@@ -85,7 +85,11 @@ namespace MyJournalsNS
             string TargetAppHint = SharedUtilities.MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "NoBrowserText");
             string TargetAppConfirm = SharedUtilities.MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "OKText");
 
-            InfoText = TargetAppHint;
+            // A text given by set_information_text before the window loads is kept.
+            if (InfoText == null)
+            {
+                InfoText = TargetAppHint;
+            }
             // Template parts exist only after the template is applied. Before that, FindName
             // returns null.
             confirm_btn.ApplyTemplate();

@@ -36,6 +36,11 @@ namespace MyJournalsNS
         /// </summary>
         private const int MAX_CHECKING_NUMBER = 10;
 
+        /// <summary>
+        /// A page not complete after 30 s is stopped and shown as offline.
+        /// </summary>
+        private const int NAVIGATION_TIMEOUT = 30000;
+
         public enum ClipContentState
         {
             Offline,
@@ -198,6 +203,66 @@ namespace MyJournalsNS
             InitializeComponent();
         }
 
+        /// <summary>
+        /// A clip window for clip, placed inside bound, the board's clip region.
+        /// </summary>
+        public ClipWindow(ClipData clip, Rect bound, MyJournalControl mjCtrl)
+            : this()
+        {
+            this.clipData = clip;
+            this.myJournalWindowBound = bound;
+            this.mjCtrl = mjCtrl;
+            this.id = clip.id;
+            this.originalURL = clip.url;
+            this.firstDisplay = clip.firstDisplay;
+            this.orgWindowWidth = clip.windowWidth;
+            this.orgWindowHeight = clip.windowHeight;
+            this.orgBrowserLeft = clip.browserControlLeft;
+            this.orgBrowserTop = clip.browserControlTop;
+            this.orgBrowserWidth = clip.browserContorlWidth;
+            this.orgBrowserHeight = clip.browserControlHeight;
+            this.scrollLeft = clip.scrollLeft;
+            this.scrollTop = clip.scrollTop;
+            this.orgZoomLevel = clip.zoomLevel;
+            this.scaleRatio = clip.scaleRatio;
+
+            // A bare window: its cover gives it the frame, the title and the buttons.
+            this.WindowStyle = WindowStyle.None;
+            this.ResizeMode = ResizeMode.NoResize;
+            this.ShowInTaskbar = false;
+
+            webPageInfoCheckTimer = new DispatcherTimer();
+            webPageInfoCheckTimer.Interval = TimeSpan.FromMilliseconds(CHECKING_INTERVAL);
+            webPageInfoCheckTimer.Tick += new EventHandler(OnWebPageInfoCheckTimerTick);
+
+            navigationTimoutTimer = new DispatcherTimer();
+            navigationTimoutTimer.Interval = TimeSpan.FromMilliseconds(NAVIGATION_TIMEOUT);
+            navigationTimoutTimer.Tick += new EventHandler(OnNavigationTimoutTimerTick);
+
+            adjustBrowserLocTimer = new DispatcherTimer();
+            adjustBrowserLocTimer.Interval = TimeSpan.FromMilliseconds(CHECKING_INTERVAL);
+            adjustBrowserLocTimer.Tick += new EventHandler(OnAdjustBrowserLocTimerTick);
+
+            this.Loaded += new RoutedEventHandler(ClipWindow_Loaded);
+            webBrowser.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(OnDocumentCompleted);
+
+            // Every page brings its own script window, so the error handler goes onto each one.
+            WindowErrorHandler = new HtmlElementErrorEventHandler(OnWindowError);
+            webBrowser.Navigated += delegate
+            {
+                if (webBrowser.Document != null && webBrowser.Document.Window != null)
+                {
+                    webBrowser.Document.Window.Error += WindowErrorHandler;
+                }
+            };
+
+            // The ActiveX browser exists only once the control is created.
+            webBrowser.CreateControl();
+            axBrowser = (SHDocVw.WebBrowser)webBrowser.ActiveXInstance;
+            axBrowser.NewWindow3 += new DWebBrowserEvents2_NewWindow3EventHandler(xBrowser_NewWindow3);
+            axBrowser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(xBrowser_BeforeNavigate2);
+        }
+
         #region Event Handlers
 
         HtmlElementEventHandler ClickEventHandler;
@@ -252,7 +317,7 @@ namespace MyJournalsNS
                 this.Top = myJournalWindowBound.Top;
             }
             clipData.windowLeftToControl = (int)((Left - myJournalWindowBound.Left) * dpiFactorX);
-            clipData.windowTopToControl = (int)((Top - myJournalWindowBound.Top) * dpiFactorX);
+            clipData.windowTopToControl = (int)((Top - myJournalWindowBound.Top) * dpiFactorY);
             windowLeft = Left;
             windowTop = Top;
 
@@ -347,7 +412,7 @@ namespace MyJournalsNS
                     {
                         webBrowserHost.Height = webBrowserHost.Height - diff * orgRatio / dpiRatio;
                     }
-                    adjustWidthComplete = true;
+                    adjustHeightComplete = true;
                 }
             }
         }
@@ -806,6 +871,7 @@ namespace MyJournalsNS
             if (webBrowserHelper == null)
             {
                 webBrowserHelper = new WebBrowserHelper(webBrowser);
+                webBrowserHelper.OnScroll += new WebBrowserHelper.OnScrollEventHandler(webBrowserHelper_OnScroll);
                 webPageInfoCheckTimer.IsEnabled = true;
             }
 
@@ -884,6 +950,27 @@ namespace MyJournalsNS
             {
                 coverWindow.Hide();
             }
+        }
+
+        /// <summary>
+        /// Closes the clip for good: its timers, its cover, its browser and the window.
+        /// </summary>
+        public void CloseWindow()
+        {
+            webPageInfoCheckTimer.IsEnabled = false;
+            navigationTimoutTimer.IsEnabled = false;
+            adjustBrowserLocTimer.IsEnabled = false;
+            if (coverWindow != null)
+            {
+                coverWindow.Close();
+            }
+            if (webBrowserHelper != null)
+            {
+                webBrowserHelper.Dispose();
+                webBrowserHelper = null;
+            }
+            webBrowser.Dispose();
+            this.Close();
         }
     }
 

@@ -175,6 +175,7 @@ namespace SmartPanel
                     Path_11.Fill = solidColor;
                     Path_14.Fill = solidColor;
                     Path_15.Fill = solidColor;
+                    Path_20.Fill = solidColor;
                     break;
                 default:
                     break;

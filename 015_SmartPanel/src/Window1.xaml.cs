@@ -13,6 +13,13 @@ using System.Windows.Media.Animation;
 
 namespace SmartPanel
 {
+    [StructLayout(LayoutKind.Sequential)]
+    public struct Win32Point
+    {
+        public Int32 X;
+        public Int32 Y;
+    };
+
     public partial class Window1 : System.Windows.Window
     {
         #region Contant Definition
@@ -40,13 +47,6 @@ namespace SmartPanel
 
 
         #region Get DPI rate
-        [StructLayout(LayoutKind.Sequential)]
-        private struct Win32Point
-        {
-            public Int32 X;
-            public Int32 Y;
-        };
-
         [DllImport("user32.dll")]
         static extern bool GetCursorPos(ref Win32Point pt);
 
@@ -196,6 +196,7 @@ namespace SmartPanel
             this.Copy.MouseLeave += new MouseEventHandler(MouseLeft);
             this.Pin.MouseLeave += new MouseEventHandler(MouseLeft);
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(Window1_IsVisibleChanged);
+            this.Deactivated += new EventHandler(Window1_Deactivated);
         }
         /// <summary>
         /// Entering a button also records it as the active one. So a press that starts on one

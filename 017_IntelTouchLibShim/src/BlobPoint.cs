@@ -1,9 +1,5 @@
 using System.Drawing.Imaging;
-using Intel.TouchEngine;
-using LookUpBox = Intel.TouchLib_Shim.Cluster.LookUpBox;
 using CentroidBox = Intel.TouchLib_Shim.Cluster.CentroidBox;
-using ClusterPoint = Intel.TouchLib_Shim.Cluster.ClusterPoint;
-using ClusterCheetoh = Intel.TouchLib_Shim.Cluster.ClusterCheetoh;
 
 
 namespace Intel.TouchLib_Shim

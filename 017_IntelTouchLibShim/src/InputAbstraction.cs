@@ -31,6 +31,12 @@ namespace Intel.TouchLib_Shim
 
 
 
+        public TouchPoint(float x, float y)
+            : this(x, y, 0)
+        {
+
+        }
+
         public TouchPoint(float x, float y, int intensity)
             : this(x, y, intensity, 0, null, ProximityTypes.Unknown, ShapeTypes.Unknown)
         {

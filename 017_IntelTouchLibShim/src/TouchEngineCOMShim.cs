@@ -27,6 +27,16 @@ namespace Intel.TouchLib_Shim
             FILE = 2
         }
 
+        public enum TouchEventMode : uint
+        {
+            EMODE_NONE       = 0x00000000,
+            EMODE_TOUCHPOINT = TEVENT_TOUCHPOINTS,
+            EMODE_RAW        = TEVENT_RAWTOUCHPOINTS,
+            EMODE_STATUS     = 0x00000004,
+            EMODE_GESTURE    = TEVENT_GESTURES,
+            EMODE_ABS        = 0x00000040,
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         public struct RestartState
         {

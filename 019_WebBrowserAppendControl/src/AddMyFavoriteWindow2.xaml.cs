@@ -13,9 +13,6 @@ using System.IO;
 
 
 using ListBoxControl3D;
-using DraggableListGadgetControl;
-
-using CWebBrowserLib;
 
 using MyFavoriteDraggableList;
 
@@ -217,7 +214,7 @@ namespace WebBrowserAppendControl
         private void SetWindowLocation()
         {
             Canvas.SetLeft(this.Document, (SystemParameters.PrimaryScreenWidth - (this.Document.Width * m_wRate)) / 2);
-            Canvas.SetTop(this.Document, (SystemParameters.PrimaryScreenHeight - (this.Document.Height * m_wRate)) / 2);
+            Canvas.SetTop(this.Document, (SystemParameters.PrimaryScreenHeight - (this.Document.Height * m_hRate)) / 2);
         }
 
         public void SetFavoritesInfo(string url, string title, string sImageURL)
@@ -265,6 +262,9 @@ namespace WebBrowserAppendControl
             this.Btn_Menu.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(Btn_Menu_MouseLeftButtonDown);
             this.Btn_Menu.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(Btn_Menu_MouseLeftButtonUp);
             this.Btn_Menu.MouseLeave += new System.Windows.Input.MouseEventHandler(Btn_Menu_MouseLeave);
+
+            this.Btn_Createin_Normal.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(BTN_Folder_OK_Click);
+            this.WebNameBox.TextChanged += new TextChangedEventHandler(WebNameBox_TextChanged);
 
             this.NewFavoriteDialog2_Btn_OK.MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(NewFavoriteDialog2_Btn_OK_MouseLeftButtonDown);
             this.NewFavoriteDialog2_Btn_OK.MouseLeftButtonUp += new System.Windows.Input.MouseButtonEventHandler(NewFavoriteDialog2_Btn_OK_MouseLeftButtonUp);

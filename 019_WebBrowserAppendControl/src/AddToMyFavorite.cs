@@ -7,7 +7,7 @@ namespace WebBrowserAppendControl
     /// Saves a dropped link as a .url shortcut file, one timer tick after deleting the file at the
     /// dragged path.
     /// </summary>
-    class AddToMyFavorite
+    public class AddToMyFavorite
     {
         string m_FavoriteURL = "";
         string m_FavoriteTitleNourl = "";

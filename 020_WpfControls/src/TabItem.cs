@@ -371,8 +371,7 @@ namespace Wpf.Controls
                         GetTextBolck.TextWrapping = TextWrapping.WrapWithOverflow;
                         GetTextBolck.TextAlignment = TextAlignment.Center;                        
 
-                        // Subscribers run after the title block is restyled, and only for the
-                        // commands listed in this switch.
+                        // Subscribers run after the title block is restyled.
                         if (c != null)
                             c(_WBCMDenum, ref _Tag);
 
@@ -414,6 +413,10 @@ namespace Wpf.Controls
                     case PrireTro.WBCMD.WBCMDenum.DownloadBegin:
                     case PrireTro.WBCMD.WBCMDenum.DownloadComplete:
                     case PrireTro.WBCMD.WBCMDenum.NavigatingBegin:
+                    case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1MouseDown:
+                    case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1ToBrowserG2:
+                    case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1SendMsg:
+                    case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1ToBrowserG2createnewtockwindow:
                         if (c != null)
                             c(_WBCMDenum, ref _Tag);
                         break;

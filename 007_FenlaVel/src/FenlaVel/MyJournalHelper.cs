@@ -25,7 +25,7 @@ namespace FenlaVel
             int iReturn = 0;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             // A handle whose window text is empty or cannot be read is treated as absent.
-            iReturn = MyWindowMessage.Win32.GetWindowText((IntPtr)hWnd, sb, sb.MaxCapacity);
+            iReturn = MyWindowMessage.Win32.GetWindowText((IntPtr)hWnd, sb, sb.Capacity);
 
             if (iReturn != 0)
                 return hWnd;

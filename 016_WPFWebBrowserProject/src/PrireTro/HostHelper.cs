@@ -23,14 +23,11 @@ using cswpf.WM;
 
 using System.Runtime.Serialization;          // for Serialization (needed for jSon)
 using System.Runtime.Serialization.Json;     // for Json (to be seperate and stand alone)
-using SettingLib;
-
-using BSCComm;
+using SnapShot;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
-using Wpf.Util;
 using System.Timers;
 
 using TabControl = Wpf.Controls.TabControl;
@@ -224,7 +221,7 @@ namespace PrireTro
             FileSystemInfo fileInfo = new FileInfo(ModulePath);
             string PathName = fileInfo.FullName.Substring(0, fileInfo.FullName.LastIndexOf('\\'));
 
-            System.Globalization.CultureInfo UiCulture = SettingLib.MUISetting.GetUICulture();
+            System.Globalization.CultureInfo UiCulture = SharedUtilities.MUISetting.GetUICulture();
 
             if (UiCulture.TwoLetterISOLanguageName == "zh")
             {
@@ -955,7 +952,7 @@ namespace PrireTro
                         if (tmpItem._CWebBrowser != null)
                         {
                             // For SnapShot
-                            if (inCMD != WBCMD.WBCMDenum.CMD_Browser_DoubleScreen ||
+                            if (inCMD != WBCMD.WBCMDenum.CMD_Browser_DoubleScreen &&
                                 inCMD != WBCMD.WBCMDenum.CMD_Browse_txtTabSearch)
                             {
                                  SnapshotHelper.AddToHistory(ref tmpItem._CWebBrowser.CTag);
@@ -1414,6 +1411,9 @@ namespace PrireTro
                         m_AddItem.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(AddTab_PreviewMouseLeftButtonUp);
 
                         m_Btn.DoBtnEvent += new BtnClass.BtnDelegate(BtnEvent);
+
+                        if (m_SmartlittlePanel != null)
+                            m_SmartlittlePanel.CallBackCommandHandler += new CallbackCommandEvent(target);
                     }
                 }
                 else
@@ -1434,6 +1434,9 @@ namespace PrireTro
                         m_AddItem.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(AddTab_PreviewMouseLeftButtonUp);
 
                         m_Btn.DoBtnEvent -= new BtnClass.BtnDelegate(BtnEvent);
+
+                        if (m_SmartlittlePanel != null)
+                            m_SmartlittlePanel.CallBackCommandHandler -= new CallbackCommandEvent(target);
                     }
                 }
             }
@@ -1490,6 +1493,11 @@ namespace PrireTro
             {
                 Add_From_WebBrowser(_Tag._NewURL, _Tag._OLDPageID, _Tag._ROOTPageID ,false);
 
+            }
+            // A file the page leads to goes to the download strip.
+            if (_WBCMDenum == WBCMD.WBCMDenum.DownloadBegin && !string.IsNullOrEmpty(_Tag._NewURL))
+            {
+                m_WPF_WebBrowser.AddDownload(_Tag._NewURL);
             }
             if (m_tabs.SelectedItem is TabItem && (m_tabs.SelectedItem as TabItem).TabID.Equals(_Tag._TabID))
             {
@@ -2024,7 +2032,9 @@ namespace PrireTro
         public bool bSmartPin = false;
 
         /// <summary>
-        /// Only Pin and Cancel change the pin state. Other commands arriving here are ignored.
+        /// Pin (from the pop-up panel) and Unpin (from the little panel) change the pin state; while
+        /// pinned, the little panel shows. Search, Translate and Copy, from either panel, go to
+        /// DoSmartPanelCommand through SmartPanelPinEvent.
         /// </summary>
         private void target(SmartPanel.COMMAND command)
         {
@@ -2032,9 +2042,18 @@ namespace PrireTro
             {
                 case (int)SmartPanel.COMMAND.Pin:
                     bSmartPin = true;
+                    if (m_SmartlittlePanel != null)
+                        m_SmartlittlePanel.Visibility = Visibility.Visible;
                     break;
-                case (int)SmartPanel.COMMAND.Cancel:
+                case (int)SmartPanel.COMMAND.Unpin:
                     bSmartPin = false;
+                    if (m_SmartlittlePanel != null)
+                        m_SmartlittlePanel.Visibility = Visibility.Collapsed;
+                    break;
+                case (int)SmartPanel.COMMAND.Search:
+                case (int)SmartPanel.COMMAND.Translate:
+                case (int)SmartPanel.COMMAND.Copy:
+                    SmartPanelPinEvent(ref m_SmartPanel, ref m_SmartlittlePanel, command, bSmartPin);
                     break;
             }
         }

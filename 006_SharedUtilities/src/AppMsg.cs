@@ -1,8 +1,8 @@
 using System;
 
-namespace MyJournalsNS
+namespace CropWindowControlLib
 {
-    static class AppMsg
+    public static class AppMsg
     {
 	 public static void SendMsg(uint msg)
 	 {
