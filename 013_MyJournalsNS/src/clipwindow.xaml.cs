@@ -256,11 +256,15 @@ namespace MyJournalsNS
                 }
             };
 
-            // The ActiveX browser exists only once the control is created.
+            // The ActiveX browser exists only once the control is created. Without its SHDocVw
+            // interface the clip still shows; only its links to new windows are not redirected.
             webBrowser.CreateControl();
-            axBrowser = (SHDocVw.WebBrowser)webBrowser.ActiveXInstance;
-            axBrowser.NewWindow3 += new DWebBrowserEvents2_NewWindow3EventHandler(xBrowser_NewWindow3);
-            axBrowser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(xBrowser_BeforeNavigate2);
+            axBrowser = webBrowser.ActiveXInstance as SHDocVw.WebBrowser;
+            if (axBrowser != null)
+            {
+                axBrowser.NewWindow3 += new DWebBrowserEvents2_NewWindow3EventHandler(xBrowser_NewWindow3);
+                axBrowser.BeforeNavigate2 += new DWebBrowserEvents2_BeforeNavigate2EventHandler(xBrowser_BeforeNavigate2);
+            }
         }
 
         #region Event Handlers
