@@ -13,7 +13,9 @@ namespace DownloadManager
 {
     /// <summary>
     /// The list of downloads shown in the download strip: one tile per download on a ListBox3D and
-    /// a close button. Closing aborts what still runs, empties the list and asks the strip to hide.
+    /// a close button. A new download opens the panel (dlShowPanelHandler: the host puts the close
+    /// dialog behind it); closing the panel asks the strip to hide while downloads go on. The close
+    /// button aborts what still runs, empties the list and closes the panel.
     /// </summary>
     public class Manager : UserControl
     {
@@ -94,16 +96,10 @@ namespace DownloadManager
         }
 
         /// <summary>
-        /// Closes the panel: every download still running is aborted and the list is emptied.
+        /// Closes the panel: the strip hides, the downloads go on.
         /// </summary>
         public void m_CloseDialog_dlClosePanelHandler()
         {
-            for (int i = m_Views.Count - 1; i >= 0; i--)
-            {
-                m_Views[i].Item.OnAborted(true);
-                m_ListBox.delete_at(i);
-            }
-            m_Views.Clear();
             if (dlHideWindowHandler != null)
                 dlHideWindowHandler();
         }
@@ -113,14 +109,19 @@ namespace DownloadManager
             DownloadItemView view = new DownloadItemView(item);
             m_Views.Insert(0, view);
             m_ListBox.add_at(0, view);
+            if (dlShowPanelHandler != null)
+                dlShowPanelHandler();
         }
 
         private void m_CloseButton_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (dlShowPanelHandler != null)
-                dlShowPanelHandler();
-            else
-                m_CloseDialog_dlClosePanelHandler();
+            for (int i = m_Views.Count - 1; i >= 0; i--)
+            {
+                m_Views[i].Item.OnAborted(true);
+                m_ListBox.delete_at(i);
+            }
+            m_Views.Clear();
+            m_CloseDialog_dlClosePanelHandler();
         }
     }
 

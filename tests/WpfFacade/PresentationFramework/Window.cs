@@ -1,0 +1,6 @@
+namespace System.Windows
+{
+    public class Window
+    {
+    }
+}
