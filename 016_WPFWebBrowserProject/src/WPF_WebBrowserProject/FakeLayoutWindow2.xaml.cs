@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using Microsoft.Win32;
+using CropWindowControlLib;
 using SnapShot;
 using DownloadManager;
 using PrireTro;
@@ -102,6 +103,7 @@ namespace WPF_WebBrowserProject {
             Loaded += new RoutedEventHandler(WPF_WebBrowser_Loaded);
             SizeChanged += (d, e) => SetTabItemUI();
             StateChanged += new EventHandler(WPF_WebBrowser_StateChanged);
+            PreviewKeyDown += new System.Windows.Input.KeyEventHandler(WPF_WebBrowser_PreviewKeyDown);
             Closed += new EventHandler(WPF_WebBrowser_Closed);
         }
 
@@ -132,6 +134,8 @@ namespace WPF_WebBrowserProject {
             m_FileDownloadWindow.MyVisible(false);
 
             SetTabItemUI();
+            if (myTabControl.SelectedItem == null)
+                myTabControl.SelectedIndex = 0;
             xHostHelperMain.AddHomePage();
         }
 
@@ -335,6 +339,29 @@ namespace WPF_WebBrowserProject {
         }
 
         #endregion
+
+        /// <summary>
+        /// While the page itself has no keyboard focus, the arrow and page keys scroll the current
+        /// area's page: an arrow by 100 pixels, a page key by the page's height.
+        /// </summary>
+        void WPF_WebBrowser_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e) {
+            if (txtWebControl.txtWebURL.IsKeyboardFocusWithin)
+                return;
+
+            int iOffset = 100;
+            WBCMD.WBCMDenum cmd;
+            switch (e.Key) {
+                case System.Windows.Input.Key.Up: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollUp; break;
+                case System.Windows.Input.Key.Down: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollDown; break;
+                case System.Windows.Input.Key.Left: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollLeft; break;
+                case System.Windows.Input.Key.Right: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollRight; break;
+                case System.Windows.Input.Key.PageUp: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollUp; iOffset = (int)gWebArea.ActualHeight; break;
+                case System.Windows.Input.Key.PageDown: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollDown; iOffset = (int)gWebArea.ActualHeight; break;
+                default: return;
+            }
+            e.Handled = true;
+            CurrentHostHelper.DoWebBrowserFunction(cmd, iOffset);
+        }
 
         #region Add favourite, downloads, minimize and close
 

@@ -1,4 +1,4 @@
-using System;
+using CropWindowControlLib;
 
 namespace cswpf.WM
 {
@@ -15,11 +15,7 @@ namespace cswpf.WM
     {
         public static void SendMessageSR(SRMessageEnum inMessage)
         {
-            uint msg = MyWindowMessage.Win32.RegisterWindowMessage(inMessage.ToString());
-            int result = 0;
-            IntPtr HWND_BROADCAST = new IntPtr(0xffff);
-            // Every top-level window gets it, waiting up to 10 ms on each; the result is ignored.
-            MyWindowMessage.Win32.SendMessageTimeout(HWND_BROADCAST, (int)msg, 0, 0, 0, 10, out result);
+            AppMsg.SendMsg(MyWindowMessage.Win32.RegisterWindowMessage(inMessage.ToString()));
         }
     }
 }
