@@ -195,7 +195,8 @@ namespace GestureManager
 
 			Logger.Instance.Info("Application started.");
 			
-			my_SettingClass = new MySettingClass();
+			// The manager and the event panels of 009 read the same settings that HandleDPI fills.
+			my_SettingClass = TouchEngineManager.my_SettingClass = new MySettingClass();
 
 			//Register the messages that we use to communicate with other apps.
 			tickWindowMessageID = RegisterWindowMessage("SR_Alririo Ring.exe_Message");

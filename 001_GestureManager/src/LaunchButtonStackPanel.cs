@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
 using Microsoft.Win32;
 
 namespace GestureManager

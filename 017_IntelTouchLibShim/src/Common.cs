@@ -242,7 +242,9 @@ namespace Intel.TouchLib_Shim
         Idle,
         PathTracking,
         Invalid,
-        Unknown
+        Unknown,
+        DISCRETE,
+        GESTURE_EVENT_TYPE_POSE
     }
 
     public enum GestureRecognitionTypes

@@ -355,8 +355,8 @@ namespace WPF_WebBrowserProject {
                 case System.Windows.Input.Key.Down: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollDown; break;
                 case System.Windows.Input.Key.Left: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollLeft; break;
                 case System.Windows.Input.Key.Right: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollRight; break;
-                case System.Windows.Input.Key.PageUp: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollUp; iOffset = (int)gWebArea.ActualHeight; break;
-                case System.Windows.Input.Key.PageDown: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollDown; iOffset = (int)gWebArea.ActualHeight; break;
+                case System.Windows.Input.Key.PageUp: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollUp; iOffset = (int)CurrentHostHelper._FormsHost.ActualHeight; break;
+                case System.Windows.Input.Key.PageDown: cmd = WBCMD.WBCMDenum.CMD_Browser_ScrollDown; iOffset = (int)CurrentHostHelper._FormsHost.ActualHeight; break;
                 default: return;
             }
             e.Handled = true;
@@ -450,12 +450,7 @@ namespace WPF_WebBrowserProject {
                 int width = (int)(this.ActualWidth * toDevice.M11);
                 int height = (int)(this.ActualHeight * toDevice.M22);
                 Directory.CreateDirectory(Path.GetDirectoryName(sRingSnapshotPath));
-                using (System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(width, height)) {
-                    using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp)) {
-                        g.CopyFromScreen((int)startPoint.X, (int)startPoint.Y, 0, 0, new System.Drawing.Size(width, height));
-                    }
-                    bmp.Save(sRingSnapshotPath, System.Drawing.Imaging.ImageFormat.Jpeg);
-                }
+                SharedUtilities.ImageHelper.CaptureSaveScreenImage(sRingSnapshotPath, startPoint, width, height, SharedUtilities.ImageHelper.EncoderType.Jpeg);
             }
             catch {
                 // Closing goes on without a picture.

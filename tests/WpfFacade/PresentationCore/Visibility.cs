@@ -1,0 +1,9 @@
+namespace System.Windows
+{
+    public enum Visibility
+    {
+        Visible,
+        Hidden,
+        Collapsed
+    }
+}
