@@ -26,6 +26,11 @@ namespace PrireTro
         public event EventHandler Quit;
         public event EventHandler Search;
         public event EventHandler Translate;
+        /// <summary>
+        /// Raised on the host's thread when a press on the page ends with text selected, with the
+        /// pointer's screen position: the smart panel pops up there.
+        /// </summary>
+        public event WebBrowserPopMenuDelegate WebBrowserPopMenuEvent;
 
         private UpdateDelegate m_UpdateInfo;
         private Dispatcher m_HostDispatcher;
@@ -126,6 +131,7 @@ namespace PrireTro
             {
                 m_HookedDocument = doc;
                 doc.MouseDown += new HtmlElementEventHandler(Document_MouseDown);
+                doc.MouseUp += new HtmlElementEventHandler(Document_MouseUp);
             }
             RaiseUpdate(WBCMD.WBCMDenum.DocumentComplete);
             RaiseUpdate(WBCMD.WBCMDenum.WBWM_BrowserG1ToBrowserG2);
@@ -134,6 +140,15 @@ namespace PrireTro
         void Document_MouseDown(object sender, HtmlElementEventArgs e)
         {
             RaiseUpdate(WBCMD.WBCMDenum.WBWM_BrowserG1MouseDown);
+        }
+
+        void Document_MouseUp(object sender, HtmlElementEventArgs e)
+        {
+            if (WebBrowserPopMenuEvent != null && !string.IsNullOrEmpty(GetSelectText))
+            {
+                System.Drawing.Point pt = Control.MousePosition;
+                RaiseOnHost(() => { if (WebBrowserPopMenuEvent != null) WebBrowserPopMenuEvent(pt.X, pt.Y); });
+            }
         }
 
         void CWebBrowser_ProgressChanged(object sender, WebBrowserProgressChangedEventArgs e)

@@ -7,6 +7,7 @@ namespace PrireTro
     /// A browser notice or toolbar command, with the tab's tag it concerns.
     /// </summary>
     public delegate void UpdateDelegate(WBCMD.WBCMDenum _WBCMDenum, ref CWebBrowserTag _Tag);
+    public delegate void WebBrowserPopMenuDelegate(int x, int y);
 
     public class WBCMD
     {

@@ -621,6 +621,8 @@ namespace PrireTro
                             _TabItem._CWebBrowser.Search -= tmpHelper.DoSearch;
                             _TabItem._CWebBrowser.Translate += tmpHelper.DoTranslate;
                             _TabItem._CWebBrowser.Search += tmpHelper.DoSearch;
+                            _TabItem._CWebBrowser.WebBrowserPopMenuEvent -= tmpHelper.WebBrowserPopMenuEvent;
+                            _TabItem._CWebBrowser.WebBrowserPopMenuEvent += tmpHelper.WebBrowserPopMenuEvent;
                         }
                     }
                     catch
@@ -655,6 +657,7 @@ namespace PrireTro
                         {
                             _TabItem._CWebBrowser.Translate -= this.DoTranslate;
                             _TabItem._CWebBrowser.Search -= this.DoSearch;
+                            _TabItem._CWebBrowser.WebBrowserPopMenuEvent -= this.WebBrowserPopMenuEvent;
                         }
                     }
                     catch
@@ -1924,6 +1927,15 @@ namespace PrireTro
                     }
                     break;
             }
+        }
+
+        // The browser reports text selected at this screen point: the smart panel pops up there.
+        void WebBrowserPopMenuEvent(int x, int y)
+        {
+            Win32Point pt = new Win32Point();
+            pt.X = x;
+            pt.Y = y;
+            xPopMenu_WebBrowserPopMenuEvent(pt);
         }
 
         // xPop_向PopMenuDelegate註冊的function
