@@ -28,7 +28,8 @@ namespace FrontEnd.Tests
             public IGesture SelectedGesture { get { return null; } }
             public bool RecognizeSelectedGestureOnly { get { return false; } }
             public bool EditorRingWindowStateMaximized { get { return true; } }
-            public bool CheckHandleGesture(Point location) { return false; }
+            public Func<Point, bool> Handles = p => false;
+            public bool CheckHandleGesture(Point location) { Calls.Add("Check " + location); return Handles(location); }
             public void GestureStarted() { Calls.Add("Started"); }
             public void GestureProgress(Point location) { Calls.Add("Progress"); }
             public void GestureStartedRecording() { }
@@ -154,15 +155,42 @@ namespace FrontEnd.Tests
             Assert.False(manager.bInvalidPath);
         }
 
+        // The ring window lies over the touch screen: a grab at a screen pixel reaches the tray
+        // in that window's device-independent units, bStart false at its begin, true at its end.
         [Fact]
-        public void Grab_GivesGrabRecognized_StartFalseAtBeginTrueAtEnd()
+        public void Grab_GivesGrabRecognized_InRingWindowUnits_StartFalseAtBeginTrueAtEnd()
         {
+            manager.myDPIRatio = 1.5;
+            manager.myLeft = 0;
+            manager.myTop = 800;
             manager.bgestureEditorOrRingWindowOn = true;
 
-            Raise("Grab", 4, 1, 120, 80);
-            Raise("Grab", 4, 3, 120, 80);
+            Raise("Grab", 4, 1, 300, 1500);
+            Raise("Grab", 4, 3, 300, 1500);
 
-            Assert.Equal(new[] { "Grab 120,80 True False", "Grab 120,80 True True" }, user.Calls);
+            Assert.Equal(new[] { "Grab 200,200 True False", "Grab 200,200 True True" }, user.Calls);
+        }
+
+        // While the ring is up the manager asks its user once per new touch, at the touch's screen
+        // point, and hands the touches it does not take back to the engine by id.
+        [Fact]
+        public void NewTouches_AreOfferedToTheUserOnce_AndTheRestGoBackToTheEngine()
+        {
+            user.Handles = p => p.X < 200;
+            manager.SetEventMode(false);
+            int[] points = new int[64];
+            points[0] = 100; points[1] = 50; points[2] = 7;
+            points[32] = 300; points[33] = 60; points[34] = 8;
+
+            int[] next = (int[])points.Clone();
+            int ret1, ret2;
+            engine.RaiseTouchPointsReceived(0, 1, points, out ret1);
+            engine.RaiseTouchPointsReceived(0, 2, next, out ret2);
+
+            Assert.Equal(new[] { "Check 100,50", "Check 300,60" }, user.Calls);
+            Assert.Equal(1, ret1);
+            Assert.Equal(1, ret2);
+            Assert.Equal(8, points[2]);
         }
 
         [Fact]

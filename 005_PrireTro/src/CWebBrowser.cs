@@ -7,7 +7,7 @@ namespace PrireTro
 {
     /// <summary>
     /// The browser control of one tab. It runs on the tab's own STA thread; its notices
-    /// (UpdateInfoEvent, Quit, Search, Translate) are raised on the thread that subscribed to
+    /// (UpdateInfoEvent, Quit, WebBrowserPopMenuEvent) are raised on the thread that subscribed to
     /// UpdateInfoEvent (the tab's), LinkClicked on its own thread so a handler can cancel it.
     /// </summary>
     public class CWebBrowser : System.Windows.Forms.WebBrowser
@@ -24,6 +24,8 @@ namespace PrireTro
 
         public event EventHandler<BrowserExtendedNavigatingEventArgs> LinkClicked;
         public event EventHandler Quit;
+        // HostHelper subscribes to these; the smart panel's Search and Translate reach it through
+        // DoSmartPanelCommand, so nothing here raises them.
         public event EventHandler Search;
         public event EventHandler Translate;
         /// <summary>
@@ -56,15 +58,6 @@ namespace PrireTro
 
         public CWebBrowser()
         {
-            ScriptErrorsSuppressed = true;
-            IsWebBrowserContextMenuEnabled = false;
-
-            ContextMenuStrip menu = new ContextMenuStrip();
-            menu.Items.Add("Search", null, (s, e) => RaiseOnHost(() => { if (Search != null) Search(this, EventArgs.Empty); }));
-            menu.Items.Add("Translate", null, (s, e) => RaiseOnHost(() => { if (Translate != null) Translate(this, EventArgs.Empty); }));
-            menu.Opening += (s, e) => { e.Cancel = string.IsNullOrEmpty(GetSelectText); };
-            ContextMenuStrip = menu;
-
             // FileDownload comes for pages too; only one that no Navigated follows is a file.
             m_DownloadTimer.Interval = 1000;
             m_DownloadTimer.Tick += new EventHandler(m_DownloadTimer_Tick);

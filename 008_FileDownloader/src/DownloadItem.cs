@@ -16,7 +16,6 @@ namespace FileDownloader
         private string m_sUrl = "";
         private string m_sSaveFolder = "";
         private string m_sFilePath = "";
-        private string m_sStatusText = "";
         private FileStream m_Stream;
 
         public Int64 CurrentSize;
@@ -28,16 +27,6 @@ namespace FileDownloader
         {
             m_sUrl = url ?? "";
             m_sSaveFolder = saveFolder;
-        }
-
-        public string Url
-        {
-            get { return m_sUrl; }
-        }
-
-        public string StatusText
-        {
-            get { return m_sStatusText; }
         }
 
         public DOWNLOAD_STATE GetState()
@@ -84,9 +73,8 @@ namespace FileDownloader
                     m_sFilePath = sPath;
                     m_State = DOWNLOAD_STATE.STARTED;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    m_sStatusText = e.Message;
                     m_State = DOWNLOAD_STATE.ABORTED;
                 }
             }
@@ -102,8 +90,6 @@ namespace FileDownloader
                     return false;
                 CurrentSize = currentValue;
                 TotalSize = totalSize;
-                if (!isFilePath)
-                    m_sStatusText = statusText;
                 m_State = DOWNLOAD_STATE.DOWNLOADING;
             }
             RaiseStateChanged();
@@ -121,9 +107,8 @@ namespace FileDownloader
                     m_Stream.Write(buffer, 0, bytesAvailable);
                     m_State = DOWNLOAD_STATE.DOWNLOADING;
                 }
-                catch (IOException e)
+                catch (IOException)
                 {
-                    m_sStatusText = e.Message;
                     EndDownload(false);
                 }
             }
@@ -137,7 +122,6 @@ namespace FileDownloader
             {
                 if (m_Stream == null)
                     return;
-                m_sStatusText = statusText;
                 EndDownload(success);
             }
             RaiseStateChanged();

@@ -246,7 +246,10 @@ namespace GestureEventManager
                 {
                     return true;
                 }
-                user.GrabRecognized(location, bgestureEditorOrRingWindowOn, report.ReportState == GestureReportStateTypes.End);
+                // The ring is placed at a grab in the coordinates of the ring window, which lies
+                // over the touch screen (device-independent units from its top left corner).
+                Point windowLocation = new Point(location.X / myDPIRatio - myLeft, location.Y / myDPIRatio - myTop);
+                user.GrabRecognized(windowLocation, bgestureEditorOrRingWindowOn, report.ReportState == GestureReportStateTypes.End);
                 return true;
             }
 

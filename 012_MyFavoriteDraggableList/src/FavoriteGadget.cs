@@ -151,8 +151,8 @@ namespace MyFavoriteDraggableList
             this.Drop += new DragEventHandler(FavoriteGadget_Drop1);
             // Drop1 raises ChangeFavoriteOrder2 (the list's one-step swap), Drop raises
             // ChangeFavoriteOrder and ChangeFavoriteOrder_Row_1 (the row and column reorder); each
-            // list subscribes to one kind.
-            this.Drop += new DragEventHandler(FavoriteGadget_Drop);
+            // list subscribes to one kind. A drop on a folder is moved into it by Drop1 alone.
+            this.Drop += (s, e) => { if (m_MyFavoriteType != FAVORITE_PATH_TYPE.FOLDER) FavoriteGadget_Drop(s, e); };
 
             AddAsHomePageImage.MouseLeftButtonDown += new MouseButtonEventHandler(AddAsHomePageImage_MouseLeftButtonDown);
             AddAsHomePageImage.MouseLeftButtonUp += new MouseButtonEventHandler(AddAsHomePageImage_MouseLeftButtonUp);

@@ -600,10 +600,8 @@ namespace MyFavoriteDraggableList
                 if (gadget == null)
                     return;
 
-                // Unless the host set another window, the drag runs over the window that holds
-                // this list.
-                if (m_Window == null)
-                    m_Window = Window.GetWindow(this);
+                // If m_Window is null, the DragScope from an earlier drag is reused. With no
+                // DragScope at all, no drag starts.
                 if (m_Window != null)
                     DragScope = m_Window.Content as FrameworkElement;
 
