@@ -145,7 +145,6 @@ namespace TouchEngine_StandIn
         private const uint EM_BASEFRAME = 0x00000020;
 
         private const string GESTURE_FILE_EXT = ".gesture";
-        private const int PATH_RESAMPLE_POINTS = 16;
 
         private bool m_bInited;
         private bool m_bStarted;
@@ -490,73 +489,13 @@ namespace TouchEngine_StandIn
         }
 
         /// <summary>
-        /// Scores the path in strPathFilename (its first line) against the loaded gestures:
-        /// strSameConfusionName gets the best gesture scoring at least the acceptance threshold,
-        /// strOtherConfusionName the best other one scoring at least the rejection threshold.
+        /// The stand-in has no path recognizer: it names no gesture the path could be confused with.
         /// </summary>
         public void GetPathAcceptanceReport(string strPathFilename, ref string strSameConfusionName, ref string strOtherConfusionName,
                                             int iSameThreshold, int iOthersThreshold)
         {
             strSameConfusionName = "";
             strOtherConfusionName = "";
-            string strPath = File.ReadAllLines(strPathFilename).FirstOrDefault(l => l.Trim().Length > 0);
-            if (strPath == null)
-            {
-                return;
-            }
-            List<double[]> path = NormalizePath(strPath);
-            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
-            foreach (string strName in m_LoadedGestures)
-            {
-                int iBest = 0;
-                foreach (string strSample in ReadPaths(strName))
-                {
-                    iBest = Math.Max(iBest, PathScore(path, NormalizePath(strSample)));
-                }
-                scores.Add(new KeyValuePair<string, int>(strName, iBest));
-            }
-            scores = scores.OrderByDescending(kv => kv.Value).ToList();
-            if (scores.Count > 0 && scores[0].Value >= iSameThreshold)
-            {
-                strSameConfusionName = scores[0].Key;
-                scores.RemoveAt(0);
-            }
-            if (scores.Count > 0 && scores[0].Value >= iOthersThreshold)
-            {
-                strOtherConfusionName = scores[0].Key;
-            }
-        }
-
-        // points of a path line, resampled to a fixed count and scaled into the unit square
-        private static List<double[]> NormalizePath(string strPath)
-        {
-            List<double[]> pts = strPath.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(s => s.Split(',')).Select(a => new double[] { double.Parse(a[0]), double.Parse(a[1]) }).ToList();
-            double minX = pts.Min(p => p[0]), minY = pts.Min(p => p[1]);
-            double scale = Math.Max(Math.Max(pts.Max(p => p[0]) - minX, pts.Max(p => p[1]) - minY), 1.0);
-            List<double[]> result = new List<double[]>();
-            for (int i = 0; i < PATH_RESAMPLE_POINTS; i++)
-            {
-                double pos = (pts.Count - 1) * (double)i / (PATH_RESAMPLE_POINTS - 1);
-                int i0 = (int)Math.Floor(pos);
-                int i1 = Math.Min(i0 + 1, pts.Count - 1);
-                double f = pos - i0;
-                result.Add(new double[] { ((pts[i0][0] * (1 - f) + pts[i1][0] * f) - minX) / scale,
-                                          ((pts[i0][1] * (1 - f) + pts[i1][1] * f) - minY) / scale });
-            }
-            return result;
-        }
-
-        // 100 for the same shape, falling with the mean distance between matching points
-        private static int PathScore(List<double[]> a, List<double[]> b)
-        {
-            double dSum = 0;
-            for (int i = 0; i < a.Count; i++)
-            {
-                double dx = a[i][0] - b[i][0], dy = a[i][1] - b[i][1];
-                dSum += Math.Sqrt(dx * dx + dy * dy);
-            }
-            return (int)Math.Round(Math.Max(0.0, 100.0 * (1.0 - dSum / a.Count)));
         }
         #endregion
 
