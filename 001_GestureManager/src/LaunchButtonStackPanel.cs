@@ -60,9 +60,10 @@ namespace GestureManager
 			if (runParameter != null)
 				button.runParameter = runParameter.ToString();
 
-			// The name is either plain text or a "library,id" string resource.
+			// The name is the entry's AppName value, else its key name; either may be a
+			// "library,id" string resource.
 			object name = appKey.GetValue("AppName");
-			string sName = name != null ? name.ToString() : System.IO.Path.GetFileNameWithoutExtension(button.exeFile);
+			string sName = name != null ? name.ToString() : appKey.Name.Substring(appKey.Name.LastIndexOf('\\') + 1);
 			if (sName.Contains(","))
 				sName = App.GetLaunchRingAppName(sName);
 			button.descriptionText.Text = sName;
