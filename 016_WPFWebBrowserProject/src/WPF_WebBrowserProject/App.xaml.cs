@@ -1,4 +1,6 @@
+using System.IO;
 using System.Windows;
+using PrireTro;
 
 namespace WPF_WebBrowserProject
 {
@@ -9,6 +11,8 @@ namespace WPF_WebBrowserProject
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // The favourites and history controls open their files in this folder as they are made.
+            Directory.CreateDirectory(WM_WINDOWNAME.APPDATA);
             WPF_WebBrowser browser = new WPF_WebBrowser();
             this.MainWindow = browser;
             browser.Show();

@@ -82,6 +82,9 @@ namespace WPF_WebBrowserProject {
             m_FavoriteControl.GetFavoriteWebURL(Environment.GetFolderPath(Environment.SpecialFolder.Favorites));
             m_HistoryControl = new MyHistoryDraggableListControl();
             m_HistoryControl.bChangeToPortrait = true;
+            // A Viewport3D has no height of its own: two rows of tiles on the 1850-wide strips
+            // need about 800.
+            m_FavoriteControl.Height = m_HistoryControl.Height = 800;
             StackPanel favoriteStack = new StackPanel();
             favoriteStack.Children.Add(m_FavoriteControl);
             favoriteStack.Children.Add(m_HistoryControl);
@@ -91,6 +94,8 @@ namespace WPF_WebBrowserProject {
             // A favourite added in the browser joins the favourites the URL box searches.
             m_AddToMyFavorite = new AddToMyFavorite();
             AddToMyFavorite.AddFavoritesForAutoComplete += m_FavoriteControl.AddFavoriteByBrowser;
+            // A drop into a folder ends once the moved shortcut is written: the tiles drag again.
+            AddToMyFavorite.AddFavoritesForAutoComplete += (url, title, sImageURL) => m_FavoriteControl.FavoriteGadget_DropActionOver();
 
             MyFavoriteDraggableListControl.LaunchWebBrowser += LaunchWebBrowser;
             MyHistoryDraggableListControl.LaunchWebBrowser += LaunchWebBrowser;
@@ -128,6 +133,8 @@ namespace WPF_WebBrowserProject {
             m_AutoCompleteWindow.Owner = this;
             m_AppendInterfaceControl = new WebBrowserAppendControl.MUISetting();
             m_AppendInterfaceControl.BeginSettingMUI();
+            m_FavoriteControl.StartEditMyFavoriteButton.Content = WebBrowserAppendControl.MUISetting.m_MUIWordsHashTable["Edit"];
+            m_FavoriteControl.StopEditMyFavoriteButton.Content = WebBrowserAppendControl.MUISetting.m_MUIWordsHashTable["Done"];
 
             m_FileDownloadWindow = new FileDownloadMainWindow();
             m_FileDownloadWindow.Show();

@@ -34,6 +34,8 @@ namespace WPF_WebBrowserProject
             pictureSlider = new ListBox3D_H(false, 4);
             gridLayout.Children.Add(pictureSlider);
             this.Content = gridLayout;
+            // The strip's height in the suggestions window, as its fade rectangles: a Viewport3D has none of its own.
+            this.Height = 150;
             pictureSlider.ScrollOffSetEvent += new ListBox3D_H.m_ScrollOffSetHandler(target);
             pictureSlider.bCanShowScrollBar = true;
             pictureSlider.DisableScrollBar = false;
