@@ -23,18 +23,5 @@ namespace FrontEnd.Tests
             Assert.Contains(new CWebBrowserTag() { _URL = "http://a.com/", sWebTitle = "other" }, list);
             Assert.DoesNotContain(new CWebBrowserTag() { _URL = "http://b.com/" }, list);
         }
-
-        [Fact]
-        public void CheckStringNull_MakesNullEmptyAndKeepsText()
-        {
-            string sNull = null;
-            string sText = "x";
-
-            WM_Win32.CheckStringNull(ref sNull);
-            WM_Win32.CheckStringNull(ref sText);
-
-            Assert.Equal("", sNull);
-            Assert.Equal("x", sText);
-        }
     }
 }

@@ -186,6 +186,8 @@ namespace ExtendedWebBrowser2 {
             WM_Win32.m_CloseDialog.Opacity = 1;
             WM_Win32.m_CloseDialog.Show();
             WM_Win32.m_CloseDialog.Focus();
+            // The dialog lies behind the strip: a tap on the strip reaches the strip.
+            this.BringToFront();
         }
 
         void manager2_dlHideWindowHandler() {

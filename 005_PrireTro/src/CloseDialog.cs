@@ -20,7 +20,6 @@ namespace PrireTro
             AllowsTransparency = true;
             ResizeMode = ResizeMode.NoResize;
             ShowInTaskbar = false;
-            Topmost = true;
             // Nearly transparent rather than transparent, so the window still gets the input.
             Background = new SolidColorBrush(Color.FromArgb(1, 0, 0, 0));
             PreviewMouseDown += new MouseButtonEventHandler(CloseDialog_PreviewMouseDown);

@@ -196,7 +196,6 @@ namespace SmartPanel
             this.Copy.MouseLeave += new MouseEventHandler(MouseLeft);
             this.Pin.MouseLeave += new MouseEventHandler(MouseLeft);
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(Window1_IsVisibleChanged);
-            this.Deactivated += new EventHandler(Window1_Deactivated);
         }
         /// <summary>
         /// Entering a button also records it as the active one. So a press that starts on one
