@@ -29,8 +29,13 @@ namespace SharedUtilities
         [DllImport("user32.dll")]
         private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
 
+        /// <summary>
+        /// Writes nothing when there is no image (the clipboard held none).
+        /// </summary>
         public static void SaveScreenImage(string fileName, BitmapSource image, EncoderType encoderType)
         {
+            if (image == null)
+                return;
             BitmapEncoder encoder = new JpegBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image));
             using (FileStream stream = new FileStream(fileName, FileMode.Create))

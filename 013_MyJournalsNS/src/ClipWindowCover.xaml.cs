@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
@@ -173,10 +174,37 @@ namespace MyJournalsNS
                 // DragMove returns when the button is released; the cover is then put back inside
                 // the board.
                 DragMove();
+                // Dropped on another journal's tab: the clip moves to that journal.
+                int tabIndex = GetTabIndexUnderPointer();
+                if (tabIndex >= 0 && mjCtrl.RearrangeClip(clipWindow, tabIndex))
+                {
+                    clipWindow.Owner = null;
+                    clipWindow.CloseWindow();
+                    MyJournalManager2.SaveJournals();
+                    return;
+                }
                 Rect region = GetRegion();
                 this.Left = Math.Max(region.Left, Math.Min(this.Left, region.Right - this.Width));
                 this.Top = Math.Max(region.Top, Math.Min(this.Top, region.Bottom - this.Height));
             }
+        }
+
+        /// <summary>
+        /// The index of the board's journal tab under the pointer (the tab index is the journal
+        /// index), or -1.
+        /// </summary>
+        private int GetTabIndexUnderPointer()
+        {
+            for (int i = 0; i < mjCtrl.MJTab.Items.Count; i++)
+            {
+                TabItem tab = mjCtrl.MJTab.Items[i] as TabItem;
+                Point pointer = Mouse.GetPosition(tab);
+                if (pointer.X >= 0 && pointer.Y >= 0 && pointer.X < tab.ActualWidth && pointer.Y < tab.ActualHeight)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         private void OnZoomThumbDragDelta(object sender, DragDeltaEventArgs e)
