@@ -78,6 +78,7 @@ namespace FrontEnd.Tests
             SaveGesture();
             manager = new TouchEngineManager(false, true);
             manager.TouchEngineUser = user;
+            manager.bgestureEditorOrRingWindowOn = true;
             manager.StartTouchEngine();
             object shim = typeof(TouchEngineManager).GetField("touchEngine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
             engine = (TouchEngineInProcClass)typeof(TouchEngineCOMShim).GetField("m_TouchEngineServer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shim);
@@ -118,7 +119,7 @@ namespace FrontEnd.Tests
         }
 
         [Fact]
-        public void NamedGestureReport_ReachesUserAsRecognized_AndRunsItsEvent()
+        public void NamedGestureReport_RunsItsEventOnlyWhileTheRingIsUp()
         {
             RecordingEvent gestureEvent = new RecordingEvent();
             Gesture patUp = (Gesture)manager.Gestures.Single(g => g.Name == "PatUp");
@@ -129,6 +130,14 @@ namespace FrontEnd.Tests
             Assert.Equal(1, taken);
             Assert.Equal(new[] { "Recognized" }, user.Calls);
             Assert.Same(patUp, user.Recognized);
+            Assert.Equal(1, gestureEvent.Executed);
+
+            // With the ring hidden the gesture runs nothing; a grab still reaches the user.
+            manager.bgestureEditorOrRingWindowOn = false;
+            Raise("PatUp", 3, 3);
+            Raise("Grab", 4, 3);
+
+            Assert.Equal(new[] { "Recognized", "Grab 0,0 False True" }, user.Calls);
             Assert.Equal(1, gestureEvent.Executed);
         }
 

@@ -19,6 +19,11 @@ namespace GestureEventManager
         {
             Close();
             string fileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, EXTRACTOR_FILE_NAME);
+            // Without the program the favourites are listed with no thumbnails.
+            if (!File.Exists(fileName))
+            {
+                return;
+            }
             process = Process.Start(fileName, "\"" + ownerTitle + "\" \"" + extractorTitle + "\"");
         }
 

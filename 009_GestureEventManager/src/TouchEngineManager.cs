@@ -253,6 +253,12 @@ namespace GestureEventManager
                 return true;
             }
 
+            // While neither the ring nor the editor is up, every report but a grab is discarded.
+            if (!bgestureEditorOrRingWindowOn)
+            {
+                return false;
+            }
+
             if (type == GestureEventTypes.PathTracking && report.ReportState == GestureReportStateTypes.Begin)
             {
                 bInvalidPath = false;
