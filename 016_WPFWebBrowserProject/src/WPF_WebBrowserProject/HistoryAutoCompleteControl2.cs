@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ListBoxControl3D;
 using DraggableListGadgetControl;
 using PrireTro;
 
@@ -14,30 +12,13 @@ namespace WPF_WebBrowserProject
     /// typed text, as HistoryGadget tiles on a ListBox3D_H. Its events are static, like the
     /// history list's LaunchWebBrowser.
     /// </summary>
-    public class HistoryAutoCompleteControl2 : UserControl
+    public class HistoryAutoCompleteControl2 : AutoCompleteStripControl
     {
         public delegate void SetFadeOutLeftAndRightDelegate(bool SetFadeOutLeftAndRight);
         public static event SetFadeOutLeftAndRightDelegate SetFadeOutLeftAndRight;
         public delegate void SetScrollBarPositionDelegate(double ScrollBarPosition);
         public static event SetScrollBarPositionDelegate SetScrollBarPosition;
         public static event MyHistoryDraggableListControl.LaunchWebBrowserDelegate LaunchWebBrowser;
-
-        public ListBox3D_H pictureSlider;
-        public int iMaxItemCount = 8;
-        private Grid gridLayout = new Grid();
-        private Point m_pMouseStartPoint = new Point();
-
-        public HistoryAutoCompleteControl2()
-        {
-            pictureSlider = new ListBox3D_H(false, 4);
-            gridLayout.Children.Add(pictureSlider);
-            this.Content = gridLayout;
-            // The strip's height in the suggestions window, as its fade rectangles: a Viewport3D has none of its own.
-            this.Height = 150;
-            pictureSlider.ScrollOffSetEvent += new ListBox3D_H.m_ScrollOffSetHandler(target);
-            pictureSlider.bCanShowScrollBar = true;
-            pictureSlider.DisableScrollBar = false;
-        }
 
         /// <summary>
         /// Matching ignores case; the newest pages come first. An empty text leaves the strip
@@ -72,56 +53,16 @@ namespace WPF_WebBrowserProject
             SetFadeOutLeftAndRights();
         }
 
-        public bool bHadItem()
-        {
-            return pictureSlider.Count > 0;
-        }
-
-        public void SetCameraLocationLeft()
-        {
-            pictureSlider.SetCameraLocationLeft();
-        }
-
-        public void SetCameraLocationRight()
-        {
-            pictureSlider.SetCameraLocationRight();
-        }
-
-        /// <summary>
-        /// As in the history list, the value is not read: the width follows the screen.
-        /// </summary>
-        public bool bChangeToPortrait
-        {
-            set
-            {
-                if (SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight)
-                {
-                    this.Width = 1080;
-                    gridLayout.Width = 1010;
-                }
-                else
-                {
-                    this.Width = 1920;
-                    gridLayout.Width = 1850;
-                }
-            }
-        }
-
-        void target(double offsetRate)
+        protected override void target(double offsetRate)
         {
             if (SetScrollBarPosition != null)
                 SetScrollBarPosition(offsetRate);
         }
 
-        private void SetFadeOutLeftAndRights()
+        protected override void SetFadeOutLeftAndRights()
         {
             if (SetFadeOutLeftAndRight != null)
                 SetFadeOutLeftAndRight(pictureSlider.Count > iMaxItemCount);
-        }
-
-        void gadget_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            m_pMouseStartPoint = e.GetPosition(this);
         }
 
         /// <summary>
