@@ -12,13 +12,13 @@ namespace WPF_WebBrowserProject
     public abstract class AutoCompleteStripControl : UserControl
     {
         public ListBox3D_H pictureSlider;
-        public int iMaxItemCount = 8;
+        public int iMaxItemCount = PrireTro.HostHelper.iMaxItemCount;
         private Grid gridLayout = new Grid();
         protected Point m_pMouseStartPoint = new Point();
 
         protected AutoCompleteStripControl()
         {
-            pictureSlider = new ListBox3D_H(false, 4);
+            pictureSlider = new ListBox3D_H(false, iMaxItemCount);
             gridLayout.Children.Add(pictureSlider);
             this.Content = gridLayout;
             // The strip's height in the suggestions window, as its fade rectangles: a Viewport3D has none of its own.
