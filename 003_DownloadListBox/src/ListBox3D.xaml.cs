@@ -95,6 +95,7 @@ namespace DownloadListBox
             PreviewMouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(ListBox3D_MouseLeftButtonDown);
             Stylus.SetIsPressAndHoldEnabled(this, false);
             this.Unloaded += new RoutedEventHandler(ListBox3D_Unloaded);
+            this.Loaded += new RoutedEventHandler(ListBox3D_Loaded);
 
             scrollBeam.MouseLeftButtonDown += new MouseButtonEventHandler(scrollBeam_MouseLeftButtonDown);
             scrollBeam.MouseEnter += new MouseEventHandler(scrollBeam_MouseEnter);
@@ -169,6 +170,12 @@ namespace DownloadListBox
         private void ListBox3D_Unloaded(object sender, RoutedEventArgs e)
         {
             CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+        }
+
+        private void ListBox3D_Loaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+            CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
         }
 
         private void ScrollBar_SizeChanged(object sender, SizeChangedEventArgs e)
