@@ -259,6 +259,7 @@ namespace DraggableListGadgetControl
 					}
 					SetHistoryXMLForBrowser(_SnapshotInfo);
 					this.pictureSlider.Clear();
+					m_HistoryGadgetTmp.Clear();
           SetHistoryOrder(_SnapshotInfo);
           RecordHistoryInXML(m_HistoryList);
 					m_HistoryList.Clear();
@@ -611,8 +612,7 @@ namespace DraggableListGadgetControl
 
 				#region ---Record History in XML For Browser---
 				/// <summary>
-				/// Rows are taken by index from m_HistoryInfoXMLForBrowserList up to the count of
-				/// the URL list. Both lists must stay the same length and in the same order.
+				/// Rows are taken by index from m_HistoryInfoXMLForBrowserList up to its own count.
 				/// </summary>
 				private void RecordHistoryInXMLForBrowser(List<string> m_HistoryListForBrowser)
 				{
@@ -632,7 +632,7 @@ namespace DraggableListGadgetControl
 						textWritter.WriteStartDocument();
 						textWritter.WriteComment("Web Browser History List");
 						textWritter.WriteStartElement("WebBrowserHistory_List");
-						for (int i = 0; i < m_HistoryListForBrowser.Count; i++)
+						for (int i = 0; i < m_HistoryInfoXMLForBrowserList.Count; i++)
 						{
 							textWritter.WriteStartElement("WebBrowser_History");
 							textWritter.WriteStartElement("WEBURL ");
