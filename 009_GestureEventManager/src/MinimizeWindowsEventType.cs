@@ -49,10 +49,10 @@ namespace GestureEventManager
         /// <returns>A newly created event detail object.</returns>
         public override IEventDetail NewEventDetail()
         {
-            // Win+Down minimizes or restores only the active window, despite the plural name.
+            // Win+M minimizes all windows.
             List<KeyboardEventKey> keys = new List<KeyboardEventKey>();
             keys.Add(KeyboardEventKey.VK_LWIN);
-            keys.Add(KeyboardEventKey.VK_DOWN);
+            keys.Add(KeyboardEventKey.VK_M);
 
             return new KeyboardEventDetail(keys);
         }
