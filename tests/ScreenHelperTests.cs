@@ -34,6 +34,7 @@ namespace FrontEnd.Tests
                 Assert.True(helper.Load(file));
                 Assert.Equal(new Rectangle(0, 0, 1280, 800), helper.EngineArea1);
                 Assert.Equal(new Rectangle(0, 800, 1280, 700), helper.EngineArea2);
+                Assert.False(helper.Load(file + ".missing"));
             }
             finally
             {

@@ -217,6 +217,7 @@ namespace GestureEventManager
         protected bool ComputeFromGFX()
         {
             bool bComputeOK = false;
+            foundtop = foundbottom = false;
 
             m_gfxHelper.Refresh();
             if (m_gfxHelper.IsValid() && _bUseIntelGFXAPI)
@@ -278,7 +279,7 @@ namespace GestureEventManager
                                 bottomindex = 1;
                             }
 
-                            if (iTopIndex == 1)
+                            if (iBottomIndex == 1)
                             {
                                 bottomindex = 0;
                             }
@@ -455,7 +456,7 @@ namespace GestureEventManager
 
         /// <summary>
         /// Parse errors are swallowed, so a partial file still fills part of the areas; the return
-        /// value reflects only the last SCREEN element.
+        /// value reflects only the last SCREEN element, and is false when the file can't be read.
         /// </summary>
         protected bool LoadFromXML(string strXMLFilename)
         {
@@ -513,14 +514,19 @@ namespace GestureEventManager
                         }
                     }
                 }
+                catch (XmlException)
+                {
+                }
                 catch (System.Exception )
                 {
+                    rc = false;
                 }
 
                 xmlReader.Close();
             }
             catch (System.Exception )
             {
+                rc = false;
             }
 
             return rc;
