@@ -13,8 +13,8 @@ namespace GestureEventManager
         public bool IsSorting { get; set; }
 
         /// <summary>
-        /// Bubble sort by swapping in place; each swap raises change events. Only a Compare result
-        /// of exactly 1 swaps, so comparers returning other positive values leave items unsorted.
+        /// Bubble sort by swapping in place; each swap raises change events. Any positive Compare
+        /// result swaps the pair.
         /// </summary>
         public void Sort(IComparer<T> comparer)
         {
@@ -29,7 +29,7 @@ namespace GestureEventManager
                         var o1 = this[j - 1];
                         var o2 = this[j];
 
-                        if (comparer.Compare(o1, o2) == 1)
+                        if (comparer.Compare(o1, o2) > 0)
                         {
                             T tmp = this[j - 1];
                             this[j - 1] = this[j];
