@@ -314,9 +314,12 @@ namespace ListBoxControl3D
                 nextLocation = scrollBase.ActualWidth - scrollBeam.ActualWidth;
             }
 
-            // max is zero when the thumb fills the track, and the divisions below then produce NaN
-            // or infinity.
+            // max is zero when the thumb fills the track, and there is then nothing to scroll.
             double max = scrollBase.ActualWidth - scrollBeam.ActualWidth;
+            if (max <= 0)
+            {
+                return;
+            }
             double maxCalc;
             if(b1Column)
             {
@@ -375,6 +378,10 @@ namespace ListBoxControl3D
             }
 
             double max = scrollBase.ActualWidth - scrollBeam.ActualWidth;
+            if (max <= 0)
+            {
+                return;
+            }
             double maxCalc;
             if (b1Column)
             {
@@ -613,6 +620,7 @@ namespace ListBoxControl3D
             CompositionTarget.Rendering += new EventHandler(this.CompositionTarget_Rendering);
             ScrollFirstIndex = ((TranslateTransform3D)this.controlVisualGroup.Transform).OffsetX;
             bDisableStylusMove = false;
+            m_bScrollBeamMouseDown = false;
         }
 
         /// <summary>
@@ -630,6 +638,14 @@ namespace ListBoxControl3D
         {
             this.Loaded -= new RoutedEventHandler(ListBox3D_H_Loaded);
             CompositionTarget.Rendering -= new EventHandler(this.CompositionTarget_Rendering);
+            this.Loaded -= new RoutedEventHandler(ListBox3D_Reloaded);
+            this.Loaded += new RoutedEventHandler(ListBox3D_Reloaded);
+        }
+
+        private void ListBox3D_Reloaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= new EventHandler(this.CompositionTarget_Rendering);
+            CompositionTarget.Rendering += new EventHandler(this.CompositionTarget_Rendering);
         }
         
         private void ScrollBar_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -1073,7 +1089,11 @@ namespace ListBoxControl3D
             rearrangeNewIndex = (int) Math.Ceiling(last_mousePos);
 
             // Insert allows an index equal to Count, so a drop past the end appends. A negative
-            // index throws, and the catch leaves the item out of the list.
+            // index is moved to 0, so a drop before the start puts the item first.
+            if (rearrangeNewIndex < 0)
+            {
+                rearrangeNewIndex = 0;
+            }
             if (rearrangeNewIndex > controlVisualGroup.Children.Count)
             {
                 rearrangeNewIndex = controlVisualGroup.Children.Count;
