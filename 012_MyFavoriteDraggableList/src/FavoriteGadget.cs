@@ -170,6 +170,9 @@ namespace MyFavoriteDraggableList
             FolderImage.DragEnter += new DragEventHandler(FolderImage_DragEnter);
             FolderImage.DragLeave += new DragEventHandler(FolderImage_DragLeave);
 
+            this.Loaded += new RoutedEventHandler(FavoriteGadget_Loaded);
+            this.Unloaded += new RoutedEventHandler(FavoriteGadget_Unloaded);
+
             m_File.MouseLeftButtonDown += new MouseButtonEventHandler(m_File_MouseLeftButtonDown);
             // This is attached to the whole tile, not m_File. Releasing anywhere on the tile
             // clears both press flags and the hover border.
@@ -488,6 +491,18 @@ namespace MyFavoriteDraggableList
                 {
                     MyFavoriteName.FontSize = 10;
                 }
+            }
+
+            private void FavoriteGadget_Loaded(object sender, RoutedEventArgs e)
+            {
+                Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= new EventHandler(DisplaySettingsChanged);
+                Microsoft.Win32.SystemEvents.DisplaySettingsChanged += new EventHandler(DisplaySettingsChanged);
+                DisplaySettingsChanged(this, EventArgs.Empty);
+            }
+
+            private void FavoriteGadget_Unloaded(object sender, RoutedEventArgs e)
+            {
+                Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= new EventHandler(DisplaySettingsChanged);
             }
 
             private void SetType(FAVORITE_PATH_TYPE type)
