@@ -362,7 +362,7 @@ namespace MyFavoriteDraggableList
                         ThreadStart delMethod = null;
                         if (delMethod == null)
                         {
-                            delMethod = new ThreadStart(delegate() { DeleteDirectory(MyTestFavoriteGadget.m_FavoritePath); });
+                            delMethod = new ThreadStart(delegate() { try { DeleteDirectory(MyTestFavoriteGadget.m_FavoritePath); } catch { } });
                         }
                         ThreadStart d = delMethod;
                         this.Dispatcher.BeginInvoke(d, System.Windows.Threading.DispatcherPriority.SystemIdle);
@@ -1039,7 +1039,7 @@ namespace MyFavoriteDraggableList
 
                 if (!String.IsNullOrEmpty(WebURLString))
                 {
-                    if (WebURLString.ToLower().Contains("http://") || WebURLString.ToLower().Contains("www.") || WebURLString.ToLower().Contains("file:///"))
+                    if (WebURLString.ToLower().Contains("http://") || WebURLString.ToLower().Contains("https://") || WebURLString.ToLower().Contains("www.") || WebURLString.ToLower().Contains("file:///"))
                         sGetURL = WebURLString;
                     else
                         sGetURL = "";
@@ -1751,6 +1751,7 @@ namespace MyFavoriteDraggableList
             }
             catch (Exception ex)
             {
+                return;
             }
             watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
             watcher.Filter = "*.*";
