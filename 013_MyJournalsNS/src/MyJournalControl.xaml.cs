@@ -413,6 +413,11 @@ namespace MyJournalsNS
             // NetworkChange raises this event on a thread other than the UI thread. Clips that
             // were mid-load are stopped and treated as offline so that they are retried. Every
             // offline clip gets HasDownloaded reset.
+            if (!this.Dispatcher.CheckAccess())
+            {
+                this.Dispatcher.BeginInvoke(new NetworkAvailabilityChangedEventHandler(NetworkChange_NetworkAvailabilityChanged), sender, e);
+                return;
+            }
             if (e.IsAvailable)
             {
                 ClipWindow firstClipWindow = null;
