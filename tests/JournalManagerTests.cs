@@ -49,6 +49,12 @@ namespace FrontEnd.Tests
             Assert.True(MyJournalManager2.Load(titles));
             Assert.Empty(MyJournalManager2.journalList[0].clipList);
             Assert.Equal(moved.id, Assert.Single(MyJournalManager2.journalList[2].clipList).id);
+
+            // A file with no journal flagged last viewed makes the first one read active.
+            MyJournalManager2.journalList[0].lastViewed = false;
+            Assert.True(MyJournalManager2.SaveJournals());
+            Assert.True(MyJournalManager2.Load(titles));
+            Assert.Same(MyJournalManager2.journalList[0], MyJournalManager2.activeJournal);
         }
     }
 }

@@ -50,11 +50,15 @@ namespace MyJournalsNS
             if (result)
             {
                 var x = from journal in journalList where journal.lastViewed == true select journal;
-                // The same exactly-one rule applies. With none flagged, activeJournal keeps
-                // whatever value it had before.
+                // The same exactly-one rule applies. Otherwise activeJournal falls back to the
+                // first journal read, or null if there is none.
                 if (x.Count() == 1)
                 {
                     activeJournal = x.First();
+                }
+                else
+                {
+                    activeJournal = journalList.FirstOrDefault();
                 }
             }
             return result;
