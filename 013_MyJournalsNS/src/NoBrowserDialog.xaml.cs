@@ -61,26 +61,36 @@ namespace MyJournalsNS
             ScaleRelocation();
         }
 
+        private void SystemEvents_DisplaySettingsChanged(object s, EventArgs ev)
+        {
+            DisplaySettingsChangedTimer.IsEnabled = true;
+        }
+
+        private void SystemEvents_UserPreferenceChanged(object s2, Microsoft.Win32.UserPreferenceChangedEventArgs e2)
+        {
+            // Only icon and desktop preference changes move the window. Other categories are
+            // ignored.
+            if (e2.Category == Microsoft.Win32.UserPreferenceCategory.Icon ||
+                e2.Category == Microsoft.Win32.UserPreferenceCategory.Desktop)
+            {
+                ScaleRelocation();
+            }
+        }
+
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             // 這些事件如果註冊在建構子的時候，
             // 會發生在Browser Target啟動後此視窗重新拉到第1個螢幕最上面，
             // 原因不可知，所以才註冊在此
             LocationChanged += (object s, EventArgs ev) => { ScaleRelocation(); };
-            Microsoft.Win32.SystemEvents.DisplaySettingsChanged += (object s, EventArgs ev) =>
+            Microsoft.Win32.SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
+            Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
+            Closed += (object s3, EventArgs e3) =>
             {
-                DisplaySettingsChangedTimer.IsEnabled = true;
+                Microsoft.Win32.SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
+                Microsoft.Win32.SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
+                DisplaySettingsChangedTimer.IsEnabled = false;
             };
-            Microsoft.Win32.SystemEvents.UserPreferenceChanged += (object s2, Microsoft.Win32.UserPreferenceChangedEventArgs e2) =>
-            {
-                // Only icon and desktop preference changes move the window. Other categories are
-                // ignored.
-                if (e2.Category == Microsoft.Win32.UserPreferenceCategory.Icon ||
-                    e2.Category == Microsoft.Win32.UserPreferenceCategory.Desktop)
-                {
-                    ScaleRelocation();
-                }
-            };            
 
             string TargetAppHint = SharedUtilities.MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "NoBrowserText");
             string TargetAppConfirm = SharedUtilities.MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "OKText");
