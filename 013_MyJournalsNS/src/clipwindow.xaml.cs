@@ -482,6 +482,11 @@ namespace MyJournalsNS
 
             // show the page in "Offline" state. 
             SetContentState(ClipContentState.Offline);
+            HasDownloaded = true;
+            if (DownloadComplete != null)
+            {
+                DownloadComplete();
+            }
         }
 
         /// <summary>
@@ -815,7 +820,10 @@ namespace MyJournalsNS
                     // raise the download complete event
                     if (HasDownloaded)
                     {
-                        coverWindow.SetEditMode(isEditMode);
+                        if (coverWindow != null)
+                        {
+                            coverWindow.SetEditMode(isEditMode);
+                        }
                         if (DownloadComplete != null)
                         {
                             DownloadComplete();
