@@ -217,7 +217,8 @@ namespace Intel.TouchLib_Shim
             CPosition.x /= TouchPointsList.Count();
             CPosition.y /= TouchPointsList.Count();
             // Intensity uses integer division, so it truncates. For example, 3 and 4 give 3.
-            CPosition.intensity /= TouchPointsList.Count();
+            if (TouchPointsList.Count() > 0)
+                CPosition.intensity /= TouchPointsList.Count();
 
             foreach (TouchPoint tpt in TouchPointsList)
             {
