@@ -203,8 +203,8 @@ namespace Intel.TouchLib_Shim
 
         public ScreenConfigList GetConfigs()
         {
-            // Each call appends every screen config again, because the list is never cleared, so
-            // repeated calls duplicate entries.
+            // The list is cleared first, so each call returns every screen config once.
+            m_ScreenConfigs.Clear();
             HasScreenConfigs();
             return m_ScreenConfigs;
         }
@@ -248,8 +248,9 @@ namespace Intel.TouchLib_Shim
             string value = m_strRootKeyName;
             Microsoft.Win32.RegistryKey rkAppRoot = m_Key.OpenSubKey(value);
             
-            // This throws if the root key is missing, because OpenSubKey then returns null. The
-            // same holds for the getters below.
+            // A missing root key gives the default, because OpenSubKey then returns null.
+            if (rkAppRoot == null)
+                return "u1_shortest_8k.wav";
             value = rkAppRoot.GetValue("ModClick", "u1_shortest_8k.wav").ToString();
 
             rkAppRoot.Close();
@@ -262,6 +263,8 @@ namespace Intel.TouchLib_Shim
             string value = m_strRootKeyName;
             Microsoft.Win32.RegistryKey rkAppRoot = m_Key.OpenSubKey(value);
 
+            if (rkAppRoot == null)
+                return "click_short.wav";
             value = rkAppRoot.GetValue("KeyClick", "click_short.wav").ToString();
 
             rkAppRoot.Close();
@@ -286,6 +289,8 @@ namespace Intel.TouchLib_Shim
         {
             string value = m_strRootKeyName;
             Microsoft.Win32.RegistryKey rkAppRoot = m_Key.OpenSubKey(value);
+            if (rkAppRoot == null)
+                return "Intel MacAir";
             value = rkAppRoot.GetValue("CurrentScreen", "Intel MacAir").ToString();
 
             rkAppRoot.Close();
@@ -488,10 +493,12 @@ namespace Intel.TouchLib_Shim
                     regKey2.SetValue("MaxRow", csConfig.fMaxRow.ToString(CultureInfo.InvariantCulture));
                     regKey2.SetValue("MinRow", csConfig.fMinRow.ToString(CultureInfo.InvariantCulture));
 
-                    // An index past the attached monitors is clamped to the last one; -1 is not
-                    // clamped here.
+                    // An index past the attached monitors is clamped to the last one; -1 takes
+                    // the first one.
                     if (iScreenNum > System.Windows.Forms.Screen.AllScreens.Length - 1)
                         iScreenNum = System.Windows.Forms.Screen.AllScreens.Length - 1;
+                    if (iScreenNum < 0)
+                        iScreenNum = 0;
 
                     System.Windows.Forms.Screen s = System.Windows.Forms.Screen.AllScreens[iScreenNum];
                     // The display rectangle is saved so the touch bounds can be matched to the
