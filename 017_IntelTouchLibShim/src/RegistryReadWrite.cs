@@ -69,10 +69,12 @@ namespace Intel.TouchLib_Shim
         public bool IsConfigured(string DeviceName)
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
-            // OpenSubKey returns null for a missing device subkey, so an unconfigured device
-            // throws here instead of returning false. A non-integer IOMode value fails the cast.
+            // OpenSubKey returns null for a missing device subkey, in which case the device
+            // is reported as not configured. A non-integer IOMode value fails the cast.
             // The same pattern applies to the other getters that cast GetValue directly.
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return false;
             int IOMode = (int)KeyRH.GetValue("IOMode", -1);
             return IOMode!=-1;
         }
@@ -90,6 +92,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return 1;
             int IOMod = (int)KeyRH.GetValue("IOMode", 1);
 
             return IOMod;
@@ -164,6 +168,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return false;
             int iValue = (int)KeyRH.GetValue("GestureOverride", 0);
             bool bOverride = iValue == 1;
 
@@ -173,6 +179,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return false;
             int iValue = (int)KeyRH.GetValue("InvertTouches", 0);
             bool bInvert = iValue == 1;
 
@@ -184,13 +192,13 @@ namespace Intel.TouchLib_Shim
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
             int ScreenIndex = 0;
-            // The CSURFACE default of 1 only survives when the subkey is absent. If the subkey
-            // exists without ScreenIndex0Based, the result is 0.
+            // The CSURFACE default of 1 applies when the subkey or the ScreenIndex0Based value
+            // is absent.
             if (DeviceName.ToUpper() == "CSURFACE")
                 ScreenIndex = 1;
 
             if (KeyRH != null)
-                ScreenIndex = (int)KeyRH.GetValue("ScreenIndex0Based", 0);
+                ScreenIndex = (int)KeyRH.GetValue("ScreenIndex0Based", ScreenIndex);
 
             return ScreenIndex;
         }
@@ -199,6 +207,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return 3;
             int MaxTouchPoints = (int)KeyRH.GetValue("MaxTouchPoints", 3);
 
             return MaxTouchPoints;
@@ -207,6 +217,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return 0;
             int TouchDepth = (int)KeyRH.GetValue("TouchDepth", 0);
 
             return TouchDepth;
@@ -217,6 +229,8 @@ namespace Intel.TouchLib_Shim
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
             RegistryKey KeyRH = m_Key.OpenSubKey(Key);
+            if (KeyRH == null)
+                return 30;
             int FrameRate = (int)KeyRH.GetValue("FrameRateHz", 30);
 
             return FrameRate;
