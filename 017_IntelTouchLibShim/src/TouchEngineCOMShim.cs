@@ -634,6 +634,7 @@ namespace Intel.TouchLib_Shim
             catch (System.Exception)
             {
             }
+            FrameCount = m_iFrameCount;
         } // GetState
 
         public void GetScreenNumber(ref Int32 ScreenNumber)
@@ -948,7 +949,10 @@ namespace Intel.TouchLib_Shim
                     }
                     else if (m_RestartState.strListGestureName.Count > 0)
                     {
-                        LoadAll();
+                        foreach (string strGestureName in m_RestartState.strListGestureName)
+                        {
+                            Load(strGestureName);
+                        }
                     }
                     if (m_RestartState.bSetTouchMode)
                     {
