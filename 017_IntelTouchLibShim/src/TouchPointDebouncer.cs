@@ -171,8 +171,7 @@ namespace Intel.TouchLib_Shim
                 count += DebounceQuad;
             if (LowerCount < 5)
                 count += DebouncePenta;
-            if (LowerCount >= 5) 
-                count += DebounceRail;
+            count += DebounceRail;
 
             if (count >= 2)
                 return true;
