@@ -24,6 +24,7 @@ namespace Intel.TouchLib_Shim
         public TouchPointFollower(TouchPoint pt, float a, float b, float cutoff)
         {
             alphaMax = a;
+            alpha = a;
             beta = b;
             celllaglimiter = cutoff;
 
@@ -33,8 +34,8 @@ namespace Intel.TouchLib_Shim
 
         public TouchPoint Update(TouchPoint pt)
         {
-            // Each axis is an exponential blend that keeps 80% of the previous output, because
-            // alpha is always 0.8; the alphaMax set by the constructor is not read here. A jump
+            // Each axis is an exponential blend that keeps the fraction alpha of the previous
+            // output; alpha is 0.8 unless the four-argument constructor sets it. With 0.8 a jump
             // from 0 to 10 moves the output to 2.
             current.x = pt.x * (1 - alpha) + last.x * alpha;
             current.y = pt.y * (1 - alpha) + last.y * alpha;
