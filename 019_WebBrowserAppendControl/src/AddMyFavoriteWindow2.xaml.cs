@@ -123,6 +123,13 @@ namespace WebBrowserAppendControl
             switch (e.Key)
             {
                 case Key.Return:
+                    // On the message box, Return acts like its Yes button.
+                    if (this.AddFavoriteCanvas.Visibility == Visibility.Visible)
+                    {
+                        Btn_Yes_Press.Visibility = Visibility.Visible;
+                        Btn_Yes_MouseLeftButtonUp(null, null);
+                        break;
+                    }
                     Btn_OK_Function();
                     break;
                 case Key.Escape:
