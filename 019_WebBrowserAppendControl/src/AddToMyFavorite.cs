@@ -51,7 +51,16 @@ namespace WebBrowserAppendControl
         {
             if (firsttime == true)
             {
-                File.Delete(m_FavoriteURLPath);
+                try
+                {
+                    File.Delete(m_FavoriteURLPath);
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
                 firsttime = false;
             }
             else
