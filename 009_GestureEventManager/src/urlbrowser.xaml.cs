@@ -280,13 +280,13 @@ namespace GestureEventManager
             String url = urlQueue.Dequeue();
             // Request layout: url, render width, render height, thumbnail width, thumbnail height,
             // joined by the separator.
-            String[] skyColors = new String[] { url, "--;;;;;--", THUMBNAIL_EXTRACTION_WB_WIDTH.ToString(CultureInfo.InvariantCulture), "--;;;;;--",
+            String[] requestParts = new String[] { url, "--;;;;;--", THUMBNAIL_EXTRACTION_WB_WIDTH.ToString(CultureInfo.InvariantCulture), "--;;;;;--",
                                THUMBNAIL_EXTRACTION_WB_HEIGHT.ToString(CultureInfo.InvariantCulture), "--;;;;;--", THUMBNAIL_EXTRACTION_TB_WIDTH.ToString(CultureInfo.InvariantCulture), "--;;;;;--",
                                THUMBNAIL_EXTRACTION_TB_HEIGHT.ToString(CultureInfo.InvariantCulture)};
             string sCommand = "";
-            for (int i = 0; i < skyColors.Length; i++)
+            for (int i = 0; i < requestParts.Length; i++)
             {
-                sCommand = sCommand + skyColors[i];
+                sCommand = sCommand + requestParts[i];
             }
             WindowsMessageClass.SendMessageString(thumbnailExtractorHandle, 0, sCommand, WindowsMessageClass.WindowsMessageFromWhere.GetMyFileName);
         }
