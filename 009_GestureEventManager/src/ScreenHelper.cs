@@ -405,7 +405,7 @@ namespace GestureEventManager
 
                     // At equal heights, the order of listing decides which is top and which is
                     // bottom; both branches give the same result.
-                    if ((int)Screen1.WorkingArea.Top == Screen2.WorkingArea.Top)
+                    if (Screen1.WorkingArea.Top == Screen2.WorkingArea.Top)
                     {
                         if (Screen2 == System.Windows.Forms.Screen.PrimaryScreen)
                         {

@@ -171,8 +171,7 @@ namespace GestureEventManager
                     }
                 }
                 // Returns zero without setting handled, so WPF still processes every message.
-                IntPtr ret = IntPtr.Zero;
-                return ret;
+                return IntPtr.Zero;
             }
 
             catch (Exception e)

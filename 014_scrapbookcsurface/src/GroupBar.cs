@@ -66,11 +66,8 @@ namespace scrapbook_c_surface
 
 	DiffuseMaterial create_material()
 	{
-	  DiffuseMaterial material;
-
 	  // Purple, as RGB 122, 50, 200.
-	  material = new DiffuseMaterial(new SolidColorBrush(Color.FromRgb(122, 50, 200)));
-	  return material;
+	  return new DiffuseMaterial(new SolidColorBrush(Color.FromRgb(122, 50, 200)));
 	}
 
   }
