@@ -165,11 +165,11 @@ namespace GestureManager
 
             // Open Registry Loop.
 
-            RegistryKey Applist;
+            RegistryKey localMachineKey;
             RegistryKey AP_ReadKey;
 
-            Applist = Registry.LocalMachine;
-            AP_ReadKey = Applist.OpenSubKey(@"Software\OEM\SRTouchEngineAndApplicationSuite\Alririo Ring\AppList");
+            localMachineKey = Registry.LocalMachine;
+            AP_ReadKey = localMachineKey.OpenSubKey(@"Software\OEM\SRTouchEngineAndApplicationSuite\Alririo Ring\AppList");
 
             if (AP_ReadKey != null)
             {
@@ -226,8 +226,8 @@ namespace GestureManager
             b = 0;
 
 
-            double temp1 = 20 * TouchEngineManager.Instance.myDPIRatio;
-            double temp2 = 10 * TouchEngineManager.Instance.myDPIRatio;
+            double lowerSectorOffset = 20 * TouchEngineManager.Instance.myDPIRatio;
+            double upperSectorOffset = 10 * TouchEngineManager.Instance.myDPIRatio;
 
             for (; b < buttonList.Count; b++)
             {
@@ -236,19 +236,19 @@ namespace GestureManager
                 // opposite directions. Top and bottom keep theirs.
                 if (b == 1)
                 {
-                    buttonList[b].DescriptionGrid.Margin = new Thickness(temp1, 0, 0, 0);
+                    buttonList[b].DescriptionGrid.Margin = new Thickness(lowerSectorOffset, 0, 0, 0);
                 }
                 if (b == 2)
                 {
-                    buttonList[b].DescriptionGrid.Margin = new Thickness(-1*temp2, 0, 0, 0);
+                    buttonList[b].DescriptionGrid.Margin = new Thickness(-1*upperSectorOffset, 0, 0, 0);
                 }
                 if (b == 4)
                 {
-                    buttonList[b].DescriptionGrid.Margin = new Thickness(temp2, 0, 0, 0);
+                    buttonList[b].DescriptionGrid.Margin = new Thickness(upperSectorOffset, 0, 0, 0);
                 }
                 if (b == 5)
                 {
-                    buttonList[b].DescriptionGrid.Margin = new Thickness(-1 * temp1, 0, 0, 0);
+                    buttonList[b].DescriptionGrid.Margin = new Thickness(-1 * lowerSectorOffset, 0, 0, 0);
                 }
 
             }
@@ -271,11 +271,10 @@ namespace GestureManager
 
                 Point pt = new Point(Math.Cos(theta) * x_axis, Math.Sin(theta) * y_axis);
                 button.UpdateLayout();
-                Point newpointLocation = new Point((pt.X) , (pt.Y));
                 
                 button.HorizontalAlignment = HorizontalAlignment.Center;
                 button.VerticalAlignment = VerticalAlignment.Center;
-                button.Margin = new Thickness(newpointLocation.X,newpointLocation.Y, 0, 0);
+                button.Margin = new Thickness(pt.X,pt.Y, 0, 0);
                 angle = angle + angle_delta;
                 i++;
                 if (i==6)
@@ -815,12 +814,12 @@ namespace GestureManager
             double rad = (Math.Atan2(pt.Y, pt.X) + Math.PI);
             double angle = rad * (180 / Math.PI);
 
-            // A sector is hit only strictly between outerradius and innerradius. Anything closer
-            // than outerradius is the centre button (index 6). A distance equal to outerradius, or
-            // at or beyond innerradius, hits nothing. With myDPIRatio 1.5 the band is 150 to 267.
-            double outerradius = 100 * TouchEngineManager.Instance.myDPIRatio;
-            double innerradius = 178 * TouchEngineManager.Instance.myDPIRatio;
-            if (lenth > outerradius && lenth < innerradius  )
+            // A sector is hit only strictly between innerradius and outerradius. Anything closer
+            // than innerradius is the centre button (index 6). A distance equal to innerradius, or
+            // at or beyond outerradius, hits nothing. With myDPIRatio 1.5 the band is 150 to 267.
+            double innerradius = 100 * TouchEngineManager.Instance.myDPIRatio;
+            double outerradius = 178 * TouchEngineManager.Instance.myDPIRatio;
+            if (lenth > innerradius && lenth < outerradius  )
             {
                 ret = true;
                 if (angle <= 60)
@@ -848,7 +847,7 @@ namespace GestureManager
                     index = 1;
                 }
             }
-            else if (lenth < outerradius)
+            else if (lenth < innerradius)
             {
                 ret = true;
                 index = 6;
@@ -1073,11 +1072,11 @@ namespace GestureManager
                                 // back.
                                 if (index == 6)
                                 {
-                                    RegistryKey Applist;
+                                    RegistryKey localMachineKey;
                                     RegistryKey AP_ReadKey;
 
-                                    Applist = Microsoft.Win32.Registry.LocalMachine;
-                                    AP_ReadKey = Applist.OpenSubKey(@"Software\OEM\SRTouchEngineAndApplicationSuite\Alririo Ring\AppList");
+                                    localMachineKey = Microsoft.Win32.Registry.LocalMachine;
+                                    AP_ReadKey = localMachineKey.OpenSubKey(@"Software\OEM\SRTouchEngineAndApplicationSuite\Alririo Ring\AppList");
 
                                     if (AP_ReadKey != null)
                                     {
