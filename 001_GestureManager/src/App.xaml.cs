@@ -481,9 +481,7 @@ namespace GestureManager
 		/// </summary>
 		internal static string GetLaunchRingAppName(string registryValueData)
 		{
-			string _infDirectory = registryValueData;
-
-			string[] _args = _infDirectory.Split(',');
+			string[] _args = registryValueData.Split(',');
 			UInt32 _id;
 
 			if (_args.Length < 2)
