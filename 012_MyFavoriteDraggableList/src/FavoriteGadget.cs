@@ -473,8 +473,7 @@ namespace MyFavoriteDraggableList
             {
                 get
                 {
-                    bool IsPortrait = SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
-                    return IsPortrait;
+                    return SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
                 }
             }
 

@@ -364,8 +364,7 @@ namespace MyFavoriteDraggableList
                         {
                             delMethod = new ThreadStart(delegate() { try { DeleteDirectory(MyTestFavoriteGadget.m_FavoritePath); } catch { } });
                         }
-                        ThreadStart d = delMethod;
-                        this.Dispatcher.BeginInvoke(d, System.Windows.Threading.DispatcherPriority.SystemIdle);
+                                                this.Dispatcher.BeginInvoke(delMethod, System.Windows.Threading.DispatcherPriority.SystemIdle);
                     }
                     return;
                 }
@@ -517,8 +516,7 @@ namespace MyFavoriteDraggableList
             for (int i = 0; i < m_FavoriteOrder.Count; i++)
                 m_FavoriteOrder[i].SeparatePathCanvas.Visibility = Visibility.Hidden;
 
-            string currentPath = SetMyFavoriteFile(m_CurrentFavoritesPath);
-            RecordFavoriteNewOrderInXML(currentPath);
+            RecordFavoriteNewOrderInXML(SetMyFavoriteFile(m_CurrentFavoritesPath));
 
             if (m_Type == MYFAVORITE_TYPE.EditMode)
                 StartMyFavoriteEditMode();
@@ -720,9 +718,7 @@ namespace MyFavoriteDraggableList
                             sorted = Enumerable.OrderBy(favoritelist, p => p);
                             foreach (string dir in sorted)
                             {
-                                string value;
-                                value = GetFavoriteTitle(dir);
-                                if (m_FavoriteNewOrderlist[count2].sWebTitle.Equals(value))
+                                if (m_FavoriteNewOrderlist[count2].sWebTitle.Equals(GetFavoriteTitle(dir)))
                                 {
                                     isExist = true;
                                     break;
@@ -740,8 +736,7 @@ namespace MyFavoriteDraggableList
                         }
                         if (iErrorPath > 0)
                         {
-                            string currentPath = SetMyFavoriteFile(m_CurrentFavoritesPath);
-                            RecordFavoriteNewOrderInXML(currentPath);
+                            RecordFavoriteNewOrderInXML(SetMyFavoriteFile(m_CurrentFavoritesPath));
                         }
 
 
@@ -758,9 +753,7 @@ namespace MyFavoriteDraggableList
                                 bool isExist = false;
                                 for (int count = 0; count < m_FavoriteNewOrderlist.Count; count++)
                                 {
-                                    string value;
-                                    value = GetFavoriteTitle(dir);
-                                    if (m_FavoriteNewOrderlist[count].sWebTitle.Equals(value))
+                                    if (m_FavoriteNewOrderlist[count].sWebTitle.Equals(GetFavoriteTitle(dir)))
                                     {
                                         isExist = true;
                                         break;
@@ -774,8 +767,7 @@ namespace MyFavoriteDraggableList
                                     FavoriteTitle = GetFavoriteTitle(dir);
                                     ReadWebURL(dir, ref sGetURL, ref sGetWebID);
                                     AddFavoriteGadgetIntoDraggableList(FavoriteTitle, dir, sGetURL, "", FavoriteGadget.FAVORITE_PATH_TYPE.URL);
-                                    string newOrderPath = SetMyFavoriteFile(m_CurrentFavoritesPath);
-                                    RecordFavoriteNewOrderInXML(newOrderPath);
+                                    RecordFavoriteNewOrderInXML(SetMyFavoriteFile(m_CurrentFavoritesPath));
                                 }
                             }
                         }
@@ -882,14 +874,14 @@ namespace MyFavoriteDraggableList
             return tmpfilename;
         }
 
-        private void AddFavoriteGadgetIntoDraggableList(string FavoriteTitle, string favoritePath, string sGetURL, string _homepageGUID, FavoriteGadget.FAVORITE_PATH_TYPE fAVORITE_PATH_TYPE)
+        private void AddFavoriteGadgetIntoDraggableList(string FavoriteTitle, string favoritePath, string sGetURL, string _homepageGUID, FavoriteGadget.FAVORITE_PATH_TYPE favoriteType)
         {
             // URL tiles with an empty URL are skipped; folder tiles are always added.
             // m_FavoriteOrder, the strip and m_FavoriteGadgetTmp receive gadgets in the same
             // order.
-            if (sGetURL != "" || fAVORITE_PATH_TYPE == FavoriteGadget.FAVORITE_PATH_TYPE.FOLDER)
+            if (sGetURL != "" || favoriteType == FavoriteGadget.FAVORITE_PATH_TYPE.FOLDER)
             {
-                FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(fAVORITE_PATH_TYPE, FavoriteTitle, favoritePath, sGetURL, _homepageGUID);
+                FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(favoriteType, FavoriteTitle, favoritePath, sGetURL, _homepageGUID);
                 m_MyFavoriteGadget.bResetTitleLocation = bNeedSetTitleLocation;
                 pictureSlider.add(m_MyFavoriteGadget);
                 SetFavoriteGadgetPosition(m_MyFavoriteGadget);
@@ -920,11 +912,11 @@ namespace MyFavoriteDraggableList
             }
         }
 
-        private void AddFavoriteGadgetIntoDraggableList2(string FavoriteTitle, string favoritePath, string sGetURL,  string _homepageGUID, FavoriteGadget.FAVORITE_PATH_TYPE fAVORITE_PATH_TYPE)
+        private void AddFavoriteGadgetIntoDraggableList2(string FavoriteTitle, string favoritePath, string sGetURL,  string _homepageGUID, FavoriteGadget.FAVORITE_PATH_TYPE favoriteType)
         {
-            if (sGetURL != "" || fAVORITE_PATH_TYPE == FavoriteGadget.FAVORITE_PATH_TYPE.FOLDER)
+            if (sGetURL != "" || favoriteType == FavoriteGadget.FAVORITE_PATH_TYPE.FOLDER)
             {
-                FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(fAVORITE_PATH_TYPE, FavoriteTitle, favoritePath, sGetURL, _homepageGUID, true);
+                FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(favoriteType, FavoriteTitle, favoritePath, sGetURL, _homepageGUID, true);
                 m_MyFavoriteGadget.bResetTitleLocation = bNeedSetTitleLocation;
                 pictureSlider.add(m_MyFavoriteGadget);
                 SetFavoriteGadgetPosition(m_MyFavoriteGadget);
@@ -1719,9 +1711,8 @@ namespace MyFavoriteDraggableList
         /// </summary>
         public void AddFavoriteByBrowser(string url, string title, string sImageURL)
         {
-            string stmpURL = sImageURL;
             FavoriteGadget m_MyFavoriteGadget = new FavoriteGadget(FavoriteGadget.FAVORITE_PATH_TYPE.URL, title, "", url, "");
-            m_MyFavoriteGadget.m_FavoriteImageURL = stmpURL;
+            m_MyFavoriteGadget.m_FavoriteImageURL = sImageURL;
             m_MyFavoriteGadget.m_IsImageSourceChange = true;
             RecordFavoriteInXML(m_MyFavoriteGadget);
             m_MyFavoritelist.Clear();
@@ -1730,7 +1721,7 @@ namespace MyFavoriteDraggableList
             CWebBrowserTag webBrowserTag = new CWebBrowserTag();
             webBrowserTag.sWebTitle = title;
             webBrowserTag._URL = url;
-            webBrowserTag.sImageURL = stmpURL;
+            webBrowserTag.sImageURL = sImageURL;
             m_AllFavoriteInfoList.Add(webBrowserTag);
         }
 
@@ -1789,9 +1780,9 @@ namespace MyFavoriteDraggableList
         /// </summary>
         private void UpdateFavoriteFile(RenamedEventArgs e)
         {
-            for(int currentPath = 0; currentPath < m_CurrentFavoritePathList.Count; currentPath++)
+            for(int i = 0; i < m_CurrentFavoritePathList.Count; i++)
             {
-                if (m_CurrentFavoritePathList[currentPath].Equals(e.OldFullPath))
+                if (m_CurrentFavoritePathList[i].Equals(e.OldFullPath))
                 {
                     this.Dispatcher.BeginInvoke(new DelgateChangeMyFavorite(ChangeMyFavorite));
                     break;
@@ -1833,8 +1824,7 @@ namespace MyFavoriteDraggableList
             {
                 delMethod = new ThreadStart(() => { GetAllFavoriteURL(FavoritesPath); });
             }
-            ThreadStart d = delMethod;
-            this.Dispatcher.BeginInvoke(d, System.Windows.Threading.DispatcherPriority.SystemIdle);
+                        this.Dispatcher.BeginInvoke(delMethod, System.Windows.Threading.DispatcherPriority.SystemIdle);
         }
 
         /// <summary>
@@ -1977,8 +1967,7 @@ namespace MyFavoriteDraggableList
             get
             {
                 // Portrait means the primary screen is narrower than it is tall.
-                bool result = System.Windows.SystemParameters.PrimaryScreenWidth < System.Windows.SystemParameters.PrimaryScreenHeight;
-                return result;
+                return System.Windows.SystemParameters.PrimaryScreenWidth < System.Windows.SystemParameters.PrimaryScreenHeight;
             }
         }
 
