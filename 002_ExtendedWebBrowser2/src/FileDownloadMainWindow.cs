@@ -16,7 +16,7 @@ namespace ExtendedWebBrowser2 {
     /// pins its own position in WndProc.
     /// </summary>
     public class FileDownloadMainWindow : System.Windows.Forms.Form {
-        private const int WM_WPOSCHANGING = 0x0046;
+        private const int WM_WINDOWPOSCHANGING = 0x0046;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Integration.ElementHost elementHost1;
@@ -200,7 +200,7 @@ namespace ExtendedWebBrowser2 {
             // To notify above window this window is hidden.
             IntPtr dlWindowHandle = WM_Win32.FindWindow(null, WM_WINDOWNAME.WindowTitleName);
             if (dlWindowHandle != IntPtr.Zero) {
-                WM_Win32.PostMessage(dlWindowHandle, 1325, 0, 0);
+                WM_Win32.PostMessage(dlWindowHandle, WM_WINDOW_MESSAGE.WM_DL_WINDOW_VIS, 0, 0);
             }
         }
 
@@ -242,8 +242,7 @@ namespace ExtendedWebBrowser2 {
         bool m_IsPortrait {
             get {
                 // A square screen counts as landscape.
-                bool isPortrait = (System.Windows.SystemParameters.PrimaryScreenWidth < System.Windows.SystemParameters.PrimaryScreenHeight) ? true : false;
-                return isPortrait;
+                return (System.Windows.SystemParameters.PrimaryScreenWidth < System.Windows.SystemParameters.PrimaryScreenHeight) ? true : false;
             }
         }
 
@@ -265,7 +264,7 @@ namespace ExtendedWebBrowser2 {
         }
 
         protected override void WndProc(ref Message m) {
-            if (m.Msg == WM_WPOSCHANGING) {
+            if (m.Msg == WM_WINDOWPOSCHANGING) {
                 WindowPosition position = (WindowPosition)Marshal.PtrToStructure(
                     m.LParam, typeof(WindowPosition));
 

@@ -130,8 +130,8 @@ namespace MyJournalsNS
                                 string EnterText = MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "EnterText");
                                 string PoliticsText = MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "PoliticsText");
                                 string BusinessText = MUISetting.GetMUIString(null, "MyJournalsNS", "MyJournal", "BusinessText");
-                                string[] str = new string[] { TechText, SportsText, EnterText, PoliticsText, BusinessText };
-                                MyJournalManager2.Load(str);
+                                string[] tabTitles = new string[] { TechText, SportsText, EnterText, PoliticsText, BusinessText };
+                                MyJournalManager2.Load(tabTitles);
                                 MyJournalManager2.SaveNewClip(oCommandLines[2]);
                             }
                             else // 自身已被启动,则把消息传给它处理

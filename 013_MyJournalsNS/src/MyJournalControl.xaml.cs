@@ -191,11 +191,11 @@ namespace MyJournalsNS
                 // Distance in DIPs from the window's top edge down to the bottom of the header.
                 // Example: dpiFactorY 1.25, header bottom at 180 device pixels, window Top 100
                 // gives 180/1.25 - 100 = 44.
-                double headTopDistance = (headBody.Y / (double)dpiFactorY) - (double)mainWindow.Top;
+                double headTopDistance = (headBody.Y / dpiFactorY) - mainWindow.Top;
                 // MyJournalControl screen location
                 Point contentLocation = mainWindow.PointToScreen(new Point(0, 0));
-                double contentLeft = contentLocation.X / (double)dpiFactorX;
-                double contentTop = ((contentLocation.Y / (double)dpiFactorY) + headTopDistance) - margin;
+                double contentLeft = contentLocation.X / dpiFactorX;
+                double contentTop = ((contentLocation.Y / dpiFactorY) + headTopDistance) - margin;
                 double contentWidth = 0, contentHeight = 0;
                 // Width and Height are NaN when not set explicitly. NaN > 0 is false, so the
                 // branch falls back to ActualWidth and ActualHeight.

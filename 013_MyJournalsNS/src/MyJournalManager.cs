@@ -42,12 +42,12 @@ namespace MyJournalsNS
                 result = myJournalXMLManager.ReadAll(_journalList, _journalDictionary);
                 if (result)
                 {
-                    var x = from journal in _journalList where journal.lastViewed == true select journal;
+                    var lastViewedJournals = from journal in _journalList where journal.lastViewed == true select journal;
                     // A journal becomes active only when exactly one is flagged lastViewed. With
                     // none or several flagged, ActiveJournal stays null.
-                    if (x.Count() == 1)
+                    if (lastViewedJournals.Count() == 1)
                     {
-                        this._activeJournal = x.First();
+                        this._activeJournal = lastViewedJournals.First();
                     }
                 }
                 loaded = true;

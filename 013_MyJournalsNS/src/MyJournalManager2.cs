@@ -49,12 +49,12 @@ namespace MyJournalsNS
             bool result = MyJournalXML.ReadAll(journalList, journalDict, xmlFilePath);
             if (result)
             {
-                var x = from journal in journalList where journal.lastViewed == true select journal;
+                var lastViewedJournals = from journal in journalList where journal.lastViewed == true select journal;
                 // The same exactly-one rule applies. Otherwise activeJournal falls back to the
                 // first journal read, or null if there is none.
-                if (x.Count() == 1)
+                if (lastViewedJournals.Count() == 1)
                 {
-                    activeJournal = x.First();
+                    activeJournal = lastViewedJournals.First();
                 }
                 else
                 {

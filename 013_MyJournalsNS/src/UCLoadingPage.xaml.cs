@@ -72,10 +72,8 @@ namespace MyJournalsNS
             // still leaves the spinner up until 500 ms have passed.
             if (bStopTurning && bLeastTimeout)
             {
-                ThreadStart tsnew = null;
-                if (tsnew == null) tsnew = delegate { AnimationHide(); };
-                ThreadStart ts = tsnew;
-                this.Dispatcher.Invoke(ts, DispatcherPriority.ApplicationIdle, null);
+                ThreadStart tsnew = delegate { AnimationHide(); };
+                this.Dispatcher.Invoke(tsnew, DispatcherPriority.ApplicationIdle, null);
                 _TimerForTurning.Stop();
 
                 bLeastTimeout = bStopTurning = false;

@@ -25,7 +25,7 @@ namespace FenlaVel
             int iReturn = 0;
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             // A handle whose window text is empty or cannot be read is treated as absent.
-            iReturn = MyWindowMessage.Win32.GetWindowText((IntPtr)hWnd, sb, sb.Capacity);
+            iReturn = MyWindowMessage.Win32.GetWindowText(hWnd, sb, sb.Capacity);
 
             if (iReturn != 0)
                 return hWnd;
@@ -65,7 +65,7 @@ namespace FenlaVel
 
             // Unlike the other sends, this is not skipped when the window is missing; the crop
             // window handle goes along so the journal can reply.
-            MyWindowMessage.WindowsMessageClass.SendMessageString((IntPtr)jHwnd, (int)myHandle, param, 1285);
+            MyWindowMessage.WindowsMessageClass.SendMessageString(jHwnd, (int)myHandle, param, 1285);
         }
         
         public static bool LaunchMyJournal()
