@@ -72,8 +72,7 @@ namespace Intel.TouchLib_Shim
         // Clone the object
         public Bitmask Clone()
         {
-            Bitmask result = new Bitmask((byte[])this.data.Clone(), this.length);
-            return result;
+            return new Bitmask((byte[])this.data.Clone(), this.length);
         }
 
         public override string ToString()

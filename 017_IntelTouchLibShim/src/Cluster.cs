@@ -374,11 +374,11 @@ namespace Intel.TouchLib_Shim
         /// </summary>
         private bool CompareBoxes(CentroidBox newCB, CentroidBox existingCB)
         {
-            if (YetAnotherDistancesMeasurement(newCB.TopLeft, existingCB.TopLeft) < 2.0f * existingCB.age)
+            if (YetAnotherDistancesMeasurement(newCB.TopLeft, existingCB.TopLeft) < GFWConstants.CLUSTER_DEBOUNCE_TOPLEFT_THRESHOLD * existingCB.age)
             {
-                if (Math.Abs(newCB.Height - existingCB.Height) < 2.0f)
+                if (Math.Abs(newCB.Height - existingCB.Height) < GFWConstants.CLUSTER_DEBOUNCE_HEIGHT_THRESHOLD)
                 {
-                    if (Math.Abs(newCB.Width - existingCB.Width) < 2.0f)
+                    if (Math.Abs(newCB.Width - existingCB.Width) < GFWConstants.CLUSTER_DEBOUNCE_WIDTH_THRESHOLD)
                     {
                         return true;
                     }

@@ -180,9 +180,7 @@ namespace Intel.TouchLib_Shim
         }
         public int GetDisplayScreenIndex()
         {
-            int iItemp = 1;
-
-            return ReadIntValue("ScreenIndex0Based", iItemp);
+            return ReadIntValue("ScreenIndex0Based", 1);
 
         }
         public void SetDisplayScreenIndex(int iIndex)
@@ -193,11 +191,7 @@ namespace Intel.TouchLib_Shim
 
         public bool GetAdaptiveMode()
         {
-            bool bItemp = true;
-
-            bItemp = ReadBoolValue("UseAdaptiveMode", bItemp);
-
-            return bItemp;
+            return ReadBoolValue("UseAdaptiveMode", true);
 
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using F = System.Math;
 
 namespace Intel.TouchLib_Shim
 {
@@ -148,8 +147,8 @@ namespace Intel.TouchLib_Shim
             // reached through rounding error.
             if (D > 0) // 2 eigen values possible
             {
-                Lambda1 = (-b + F.Sqrt(D)) / denom;
-                Lambda2 = (-b - F.Sqrt(D)) / denom;
+                Lambda1 = (-b + Math.Sqrt(D)) / denom;
+                Lambda2 = (-b - Math.Sqrt(D)) / denom;
             }
             else if (D == 0)
             {
@@ -172,10 +171,10 @@ namespace Intel.TouchLib_Shim
             }
             // Each eigenvector direction is expressed as an angle in degrees; V1 and V2 are two
             // equivalent row forms of (A - lambda*I)v = 0.
-            V1Lambda1 = 180 / F.PI * F.Atan2(-1d * Ixy, Ixx - Lambda1);
-            V2Lambda1 = 180 / F.PI * F.Atan2(-1d * (Iyy - Lambda1), Iyx);
-            V1Lambda2 = 180 / F.PI * F.Atan2(-1d * Ixy, Ixx - Lambda2);
-            V2Lambda2 = 180 / F.PI * F.Atan2(-1d * (Iyy - Lambda2), Iyx);
+            V1Lambda1 = 180 / Math.PI * Math.Atan2(-1d * Ixy, Ixx - Lambda1);
+            V2Lambda1 = 180 / Math.PI * Math.Atan2(-1d * (Iyy - Lambda1), Iyx);
+            V1Lambda2 = 180 / Math.PI * Math.Atan2(-1d * Ixy, Ixx - Lambda2);
+            V2Lambda2 = 180 / Math.PI * Math.Atan2(-1d * (Iyy - Lambda2), Iyx);
 
             // Each angle is negated and folded into -90..90, since a principal axis and its
             // opposite describe the same line.
@@ -186,7 +185,7 @@ namespace Intel.TouchLib_Shim
 
             // Eigenvalues are sorted by magnitude so BigLambda always names the major axis,
             // whichever root the quadratic returned first.
-            if (F.Abs(Lambda1) > F.Abs(Lambda2))
+            if (Math.Abs(Lambda1) > Math.Abs(Lambda2))
             {
 
                 BigLambda = Lambda1;
@@ -205,8 +204,8 @@ namespace Intel.TouchLib_Shim
 
             // Converts variance to an axis length: 2*sqrt(lambda). Example: lambda=4 gives 4
             // cells.
-            BigLambda = F.Sqrt(F.Abs(BigLambda)) * 2;
-            LittleLambda = F.Sqrt(F.Abs(LittleLambda)) * 2;
+            BigLambda = Math.Sqrt(Math.Abs(BigLambda)) * 2;
+            LittleLambda = Math.Sqrt(Math.Abs(LittleLambda)) * 2;
         }
 
         private void CalcBoundingBox(CentroidData centroid)
@@ -247,7 +246,7 @@ namespace Intel.TouchLib_Shim
             CenterIntensity = interpolate(origPoints);
             CenterMean = new TouchPoint((float)meanX, (float)meanY, 0);
 
-            Diagonal = F.Sqrt(Height * Height + Width * Width);
+            Diagonal = Math.Sqrt(Height * Height + Width * Width);
         }
 
         /// <summary>
@@ -275,9 +274,7 @@ namespace Intel.TouchLib_Shim
             xComp /= intensityVal;
             yComp /= intensityVal;
 
-            TouchPoint cent = new TouchPoint(xComp, yComp, (int)F.Round((double)intensityVal));
-
-            return cent;
+            return new TouchPoint(xComp, yComp, (int)Math.Round((double)intensityVal));
         }
 
         /// <summary>

@@ -34,9 +34,7 @@ namespace Intel.TouchLib_Shim
         public string GetComName(string ScreenNumber)
         {
             string Key = m_strRootKeyName + @"\" + ScreenNumber;
-            string ComNumber = this.ReadStrValue(Key, "COM", "");
-            
-            return (ComNumber);
+            return this.ReadStrValue(Key, "COM", "");
         }
         /// <summary>
         /// This method writes the COM port name for the device
@@ -122,9 +120,7 @@ namespace Intel.TouchLib_Shim
         public string GetUSBDevname(string DeviceName)
         {
             string Key = m_strRootKeyName + @"\" + DeviceName;
-            string HIDDevice = this.ReadStrValue(Key, "USBDevName", "");
-            
-            return (HIDDevice);
+            return this.ReadStrValue(Key, "USBDevName", "");
         }
         /// <summary>
         /// This method associates a HID device to our HID Proxy GUID

@@ -459,12 +459,12 @@ namespace Intel.TouchLib_Shim
                             return false;
                         }
                         m_ServiceEventSink.m_hWnd = (IntPtr)iParam;
-                        m_ServiceTouchEngine.Init(0, (int)TouchScreenMode.TMODE_ALLSURFACE, (int)iParam);
+                        m_ServiceTouchEngine.Init(0, (int)TouchScreenMode.TMODE_ALLSURFACE, iParam);
                     }
                     else
                     {
                         m_ServiceEventSink.m_hWnd = IntPtr.Zero;
-                        m_ServiceTouchEngine.Init(0, (int)Mode, (int)iParam);
+                        m_ServiceTouchEngine.Init(0, (int)Mode, iParam);
                     }
 
                     m_ServiceTouchEngine.GetDimensions(0, ref m_Rows, ref m_Columns); // query ScreenID 0
@@ -519,12 +519,12 @@ namespace Intel.TouchLib_Shim
                             return false;
                         }
                         m_EventSink.m_hWnd = (IntPtr)iParam;
-                        m_TouchEngineServer.Init(0, (int)TouchScreenMode.TMODE_ALLSURFACE, (int)iParam);
+                        m_TouchEngineServer.Init(0, (int)TouchScreenMode.TMODE_ALLSURFACE, iParam);
                     }
                     else
                     {
                         m_EventSink.m_hWnd = IntPtr.Zero;
-                        m_TouchEngineServer.Init(0, (int)Mode, (int)iParam);
+                        m_TouchEngineServer.Init(0, (int)Mode, iParam);
                     }
                     m_TouchEngineServer.GetDimensions(0, ref m_Rows, ref m_Columns); // query ScreenID 0
 
@@ -859,8 +859,7 @@ namespace Intel.TouchLib_Shim
             {
                 return;
             }
-            bool bInited = m_RestartState.bInited;
-            if (!bInited)
+            if (!m_RestartState.bInited)
             {
                 return;
             }
@@ -1215,11 +1214,11 @@ namespace Intel.TouchLib_Shim
             {
                 if (m_IGestureManage != null)
                 {
-                    m_IGestureManage.GetGestureName((int)iIndex, ref strGestureName);
+                    m_IGestureManage.GetGestureName(iIndex, ref strGestureName);
                 }
                 else if (m_IServiceGestureManage != null)
                 {
-                    m_IServiceGestureManage.GetGestureName((int)iIndex, ref strGestureName);
+                    m_IServiceGestureManage.GetGestureName(iIndex, ref strGestureName);
                 }
             }
             catch (System.Exception)
@@ -1571,7 +1570,7 @@ namespace Intel.TouchLib_Shim
                     m_IGestureLearn.GetGestureDisplayPoints(gestureName, ordinal, ref iNumPoints, ref arrOut);
 
                     int[] intReference = (int[])arrOut;
-                    m_EventSink.IntArray2TouchPointList(intReference, (int)iNumPoints, ref tpl);
+                    m_EventSink.IntArray2TouchPointList(intReference, iNumPoints, ref tpl);
 
                 }
                 else if (m_IServiceGestureLearn != null)
@@ -1579,7 +1578,7 @@ namespace Intel.TouchLib_Shim
                     m_IServiceGestureLearn.GetGestureDisplayPoints(gestureName, ordinal, ref iNumPoints, ref arrOut);
 
                     int[] intReference = (int[])arrOut;
-                    m_ServiceEventSink.IntArray2TouchPointList(intReference, (int)iNumPoints, ref tpl);
+                    m_ServiceEventSink.IntArray2TouchPointList(intReference, iNumPoints, ref tpl);
 
                 }
             }
@@ -1893,7 +1892,7 @@ namespace Intel.TouchLib_Shim
                 }
                 if (m_pParent.UseRawTPCoords)
                 {
-                    tp = new TouchPoint((float)(intArray[iStartIndex] / 1000f), (float)(intArray[iStartIndex + 1] / 1000f), intArray[iStartIndex + 6]);
+                    tp = new TouchPoint(intArray[iStartIndex] / 1000f, intArray[iStartIndex + 1] / 1000f, intArray[iStartIndex + 6]);
                 }
                 else
                 {
@@ -2090,7 +2089,7 @@ namespace Intel.TouchLib_Shim
                             intArrayPoints[index * MIN_TOUCHPOINT_LONGS + TOUCHPOINT_ID_OFFSET] = tp.id;
                             ++index;
                         }
-                        retVal = (int)index;
+                        retVal = index;
                     }
                 }
             }
