@@ -210,14 +210,14 @@ namespace Wpf.Controls
         public string sURL;
         public PrireTro.CWebBrowser _CWebBrowser;
 
-        private PrireTro.UpdateDelegate c; 
+        private PrireTro.UpdateDelegate m_UpdateInfo;
         public event PrireTro.UpdateDelegate UpdateInfoEvent
         {
             // Synchronized on an instance method locks the whole TabItem for each add and remove.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { c += value; }
+            add { m_UpdateInfo += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { c -= value; }
+            remove { m_UpdateInfo -= value; }
         }
 
         public TextBlock m_TextBlock;
@@ -242,7 +242,7 @@ namespace Wpf.Controls
 
         #region Init
 
-        private System.Windows.Threading.Dispatcher Child = null;
+        private System.Windows.Threading.Dispatcher m_BrowserDispatcher = null;
         private Thread thread;
         public void Init(string inTabID , string CurID , string inOldPageID, string inROOTPageID)
         {
@@ -252,7 +252,7 @@ namespace Wpf.Controls
             // shuts down.
             thread = new Thread(new ThreadStart(() =>
             {
-                Child = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+                m_BrowserDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
                 _CWebBrowser = new PrireTro.CWebBrowser();
                 _CWebBrowser.Quit += new EventHandler(_CWebBrowser_Quit);
                 System.Windows.Threading.Dispatcher.Run();
@@ -267,7 +267,7 @@ namespace Wpf.Controls
             // created; Join keeps returning false while that thread sits in Dispatcher.Run, so
             // this loop ends only when both fields are set. The CTag and handler setup below needs
             // that browser to exist.
-            while (Child == null || _CWebBrowser == null)
+            while (m_BrowserDispatcher == null || _CWebBrowser == null)
             {
                 thread.Join(TimeSpan.FromMilliseconds(100));
             }
@@ -372,19 +372,19 @@ namespace Wpf.Controls
                         GetTextBolck.TextAlignment = TextAlignment.Center;                        
 
                         // Subscribers run after the title block is restyled.
-                        if (c != null)
-                            c(_WBCMDenum, ref _Tag);
+                        if (m_UpdateInfo != null)
+                            m_UpdateInfo(_WBCMDenum, ref _Tag);
 
                         break;
                     case PrireTro.WBCMD.WBCMDenum.ProgressChange:
                         UpdateProgressBar(_Tag.dMaxProgress, _Tag.dValueProgress);
 
-                        if (c != null)
-                            c(_WBCMDenum, ref _Tag);
+                        if (m_UpdateInfo != null)
+                            m_UpdateInfo(_WBCMDenum, ref _Tag);
                         break;
                     case PrireTro.WBCMD.WBCMDenum.CommandStateChange:
                     case PrireTro.WBCMD.WBCMDenum.NavigatedEnd:
-                        string sTitle = PrireTro.WM_WINDOWNAME.APPDATA;
+                        string sAppDataPath = PrireTro.WM_WINDOWNAME.APPDATA;
                         _CWebBrowser.CTag.SaveTime = DateTime.Now;
 
                         // An empty document title falls back to the page address.
@@ -398,7 +398,7 @@ namespace Wpf.Controls
                         // Snapshot path is the APPDATA prefix, the converted address and ".jpg";
                         // the icon address always uses http and the page host, whatever the page's
                         // scheme.
-                        _CWebBrowser.CTag.sImageURL = sTitle + PrireTro.WBCMD.ConvertURLToString(_CWebBrowser.CTag._URL) + ".jpg";
+                        _CWebBrowser.CTag.sImageURL = sAppDataPath + PrireTro.WBCMD.ConvertURLToString(_CWebBrowser.CTag._URL) + ".jpg";
                         _CWebBrowser.CTag.sICON_URL = "http://" + _CWebBrowser.Url.Host + "/favicon.ico";
                         PrireTro.WM_Win32.CheckStringNull(ref _CWebBrowser.CTag._URL);
                         PrireTro.WM_Win32.CheckStringNull(ref _CWebBrowser.CTag.sImageURL);
@@ -406,8 +406,8 @@ namespace Wpf.Controls
                         PrireTro.WM_Win32.CheckStringNull(ref _CWebBrowser.CTag.sICON_URL);
 
 
-                        if (c != null)
-                            c(_WBCMDenum, ref _Tag);
+                        if (m_UpdateInfo != null)
+                            m_UpdateInfo(_WBCMDenum, ref _Tag);
 
                         break;
                     case PrireTro.WBCMD.WBCMDenum.DownloadBegin:
@@ -417,8 +417,8 @@ namespace Wpf.Controls
                     case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1ToBrowserG2:
                     case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1SendMsg:
                     case PrireTro.WBCMD.WBCMDenum.WBWM_BrowserG1ToBrowserG2createnewtockwindow:
-                        if (c != null)
-                            c(_WBCMDenum, ref _Tag);
+                        if (m_UpdateInfo != null)
+                            m_UpdateInfo(_WBCMDenum, ref _Tag);
                         break;
                     default:
                         break;
@@ -460,22 +460,22 @@ namespace Wpf.Controls
         public void UpdateProgressBar( double MaxValue,  double couurntValue)
         {
 
-            ProgressBar closebtn = this.GetTemplateChild("progressBar") as ProgressBar;
-            if (closebtn != null)
+            ProgressBar progressBar = this.GetTemplateChild("progressBar") as ProgressBar;
+            if (progressBar != null)
             {
                 // Maximum is set before Value, because a range control clamps Value to the current
                 // Maximum.
-                closebtn.Maximum = MaxValue;
+                progressBar.Maximum = MaxValue;
                 // Hidden keeps the bar's layout space; zero or negative progress hides it.
                 if (couurntValue <= 0)
                 {
-                    closebtn.Visibility = System.Windows.Visibility.Hidden;
+                    progressBar.Visibility = System.Windows.Visibility.Hidden;
                 }
                 else
                 {
-                    closebtn.Visibility = System.Windows.Visibility.Visible;
+                    progressBar.Visibility = System.Windows.Visibility.Visible;
                 }
-                closebtn.Value = couurntValue;
+                progressBar.Value = couurntValue;
             }
         }
 
@@ -487,10 +487,10 @@ namespace Wpf.Controls
         {
             get
             {
-                DependencyObject closebtn = this.GetTemplateChild("Activeborder");
-                if (closebtn != null)
+                DependencyObject activeBorder = this.GetTemplateChild("Activeborder");
+                if (activeBorder != null)
                 {
-                    if ((closebtn as FrameworkElement).Visibility == Visibility.Visible)
+                    if ((activeBorder as FrameworkElement).Visibility == Visibility.Visible)
                         return true;
                     else
                         return false;
@@ -499,13 +499,13 @@ namespace Wpf.Controls
             }
             set
             {
-                DependencyObject closebtn = this.GetTemplateChild("Activeborder");
-                if (closebtn != null)
+                DependencyObject activeBorder = this.GetTemplateChild("Activeborder");
+                if (activeBorder != null)
                 {
                     if (value != false)
-                        (closebtn as FrameworkElement).Visibility = Visibility.Visible;
+                        (activeBorder as FrameworkElement).Visibility = Visibility.Visible;
                     else
-                        (closebtn as FrameworkElement).Visibility = Visibility.Collapsed;
+                        (activeBorder as FrameworkElement).Visibility = Visibility.Collapsed;
                 }
 
             }
@@ -515,10 +515,10 @@ namespace Wpf.Controls
         {
             get
             {
-                ProgressBar closebtn = this.GetTemplateChild("progressBar") as ProgressBar;
-                if (closebtn == null)
+                ProgressBar progressBar = this.GetTemplateChild("progressBar") as ProgressBar;
+                if (progressBar == null)
                     return false;
-                if (closebtn.Visibility == Visibility.Visible)
+                if (progressBar.Visibility == Visibility.Visible)
                     return true;
                 else
                     return false;
@@ -566,7 +566,7 @@ namespace Wpf.Controls
             sURL = "";
 
             // Drops every UpdateInfoEvent subscriber at once.
-            c = null;
+            m_UpdateInfo = null;
 
             m_TextBlock = null;
             if (_CWebBrowser != null)
