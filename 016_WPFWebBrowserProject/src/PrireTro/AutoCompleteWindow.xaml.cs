@@ -150,10 +150,10 @@ namespace PrireTro
             System.Windows.Input.Stylus.SetIsTapFeedbackEnabled(u, false);
             System.Windows.Input.Stylus.SetIsTouchFeedbackEnabled(u, false);
 
-            System.IntPtr MjIMEH = (u as FrameworkElement).GetHandleFromWPFElement();
+            System.IntPtr hWnd = (u as FrameworkElement).GetHandleFromWPFElement();
             // The property is set on the native window handle, so it must run after the handle
             // exists.
-            WM_Win32.SetProp(MjIMEH, "MicrosoftTabletPenServiceProperty", new System.IntPtr(0x01000000));
+            WM_Win32.SetProp(hWnd, "MicrosoftTabletPenServiceProperty", new System.IntPtr(0x01000000));
         }
         #endregion
 
@@ -174,13 +174,13 @@ namespace PrireTro
         private void MUISetting_MUIAutoCompleteWords(Hashtable MUIAutoCompleteWords, string LanguageName)
         {
             string Favorit = "Favorites";
-            Favorites_TextBlock.Text = MUIAutoCompleteWords[Favorit.ToString()].ToString();
+            Favorites_TextBlock.Text = MUIAutoCompleteWords[Favorit].ToString();
 
-            Favorite_TextBlock_Copy1.Text = MUIAutoCompleteWords[Favorit.ToString()].ToString();
+            Favorite_TextBlock_Copy1.Text = MUIAutoCompleteWords[Favorit].ToString();
 
             string History = "History";
-            History_TextBlock.Text = MUIAutoCompleteWords[History.ToString()].ToString();
-            History_TextBlock_Copy.Text = MUIAutoCompleteWords[History.ToString()].ToString();
+            History_TextBlock.Text = MUIAutoCompleteWords[History].ToString();
+            History_TextBlock_Copy.Text = MUIAutoCompleteWords[History].ToString();
 
             // Matching is by substring, and the first matching branch wins, so order matters.
             // "hant" is tested before "cn", and any name containing "nl" is caught first.

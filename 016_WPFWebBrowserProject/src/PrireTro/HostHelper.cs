@@ -801,8 +801,7 @@ namespace PrireTro
                     }
                 }
 
-                Guid tmpGuip = Guid.NewGuid();
-                string sTabByGuid = tmpGuip.ToString();
+                string sTabByGuid = Guid.NewGuid().ToString();
                 Add(inTag._URL, sTabByGuid, false, inTag._CurPageID, inTag._OLDPageID, inTag._ROOTPageID, true);
 
             }
@@ -1851,17 +1850,15 @@ namespace PrireTro
         /// </summary>
         public bool CheckIDExits(string inTabID)
         {
-            bool bResult = false;
-
             for (int i = 0; i < m_tabs.Items.Count ; i ++)
             {
                 if ((m_tabs.Items[i] as TabItem).TabID == inTabID)
                 {
-                    return bResult = true;
+                    return true;
                 }
             }
 
-            return bResult;
+            return false;
         }
 
         /// <summary>
@@ -1957,8 +1954,8 @@ namespace PrireTro
 
             if (m_tabs != null)
             {
-                sSmartPanelSelectString = ((m_tabs.SelectedItem as TabItem)._CWebBrowser as CWebBrowser).GetSelectText;
-                m_PopWebBrowser = ((m_tabs.SelectedItem as TabItem)._CWebBrowser as CWebBrowser);
+                sSmartPanelSelectString = (m_tabs.SelectedItem as TabItem)._CWebBrowser.GetSelectText;
+                m_PopWebBrowser = (m_tabs.SelectedItem as TabItem)._CWebBrowser;
             }
 
             if (!string.IsNullOrEmpty(sSmartPanelSelectString))
