@@ -37,7 +37,7 @@ namespace WebBrowserAppendControl
         private string MyFavoritesPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
         private string FavoritesPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
 
-        private int m_FAVORITE_WINDOW_TYPE = 0;
+        private int m_FAVORITE_WINDOW_TYPE = (int)FAVORITE_WINDOW_TYPE.ADDTOFAVORITE;
 
         private double m_wRate = 1;
         private double m_hRate = 1;
@@ -58,8 +58,7 @@ namespace WebBrowserAppendControl
         {
             get
             {
-                bool IsPortrait = SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
-                return IsPortrait;
+                return SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
             }
         }
 
@@ -300,30 +299,30 @@ namespace WebBrowserAppendControl
 
             // Every key read here must exist in the table. A missing key makes the Hashtable
             // indexer return null, and ToString then throws.
-            this.TextBlock_2.Text = MUIAddFavoritesWords[AddtoFavorites.ToString()].ToString();
+            this.TextBlock_2.Text = MUIAddFavoritesWords[AddtoFavorites].ToString();
 
             string CreateaFolder = "CreateaFolder";
 
-            this.NewFavoriteDialog2TextBlock_2.Text = MUIAddFavoritesWords[CreateaFolder.ToString()].ToString();
+            this.NewFavoriteDialog2TextBlock_2.Text = MUIAddFavoritesWords[CreateaFolder].ToString();
 
             
             string Createin = "Createin";
 
-            this.TextBlock_1.Text = MUIAddFavoritesWords[Createin.ToString()].ToString();
-            this.NewFavoriteDialog2TextBlock_1.Text = MUIAddFavoritesWords[Createin.ToString()].ToString();
+            this.TextBlock_1.Text = MUIAddFavoritesWords[Createin].ToString();
+            this.NewFavoriteDialog2TextBlock_1.Text = MUIAddFavoritesWords[Createin].ToString();
 
             string FolderName = "FolderName";
 
-            this.NewFavoriteDialog2TextBlock.Text = MUIAddFavoritesWords[FolderName.ToString()].ToString();
+            this.NewFavoriteDialog2TextBlock.Text = MUIAddFavoritesWords[FolderName].ToString();
 
             string Name = "Name";
 
-            this.NewFavoriteDialogTextBlock.Text = MUIAddFavoritesWords[Name.ToString()].ToString();
+            this.NewFavoriteDialogTextBlock.Text = MUIAddFavoritesWords[Name].ToString();
 
             string NewFolder = "NewFolder";
 
-            this.TextBlock_5.Text = MUIAddFavoritesWords[NewFolder.ToString()].ToString();
-            this.TextBlock_6.Text = MUIAddFavoritesWords[NewFolder.ToString()].ToString();
+            this.TextBlock_5.Text = MUIAddFavoritesWords[NewFolder].ToString();
+            this.TextBlock_6.Text = MUIAddFavoritesWords[NewFolder].ToString();
 
             LanguageName = LanguageName.ToLower();
 
@@ -337,17 +336,17 @@ namespace WebBrowserAppendControl
          
             string OK = "OK";
 
-            this.Btn_OK_Normal.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this.TextBlock_3.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this.TextBlock_4.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
+            this.Btn_OK_Normal.Text = MUIAddFavoritesWords[OK].ToString();
+            this.TextBlock_3.Text = MUIAddFavoritesWords[OK].ToString();
+            this.TextBlock_4.Text = MUIAddFavoritesWords[OK].ToString();
 
-            this.NewFavoriteDialog2_Btn_OK_Normal.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this.NewFavoriteDialog2_TextBlock_3.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this.NewFavoriteDialog2_TextBlock_4.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
+            this.NewFavoriteDialog2_Btn_OK_Normal.Text = MUIAddFavoritesWords[OK].ToString();
+            this.NewFavoriteDialog2_TextBlock_3.Text = MUIAddFavoritesWords[OK].ToString();
+            this.NewFavoriteDialog2_TextBlock_4.Text = MUIAddFavoritesWords[OK].ToString();
 
-            this.Btn_Yes_Normal.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this._TextBlock_3.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
-            this._TextBlock_4.Text = MUIAddFavoritesWords[OK.ToString()].ToString();
+            this.Btn_Yes_Normal.Text = MUIAddFavoritesWords[OK].ToString();
+            this._TextBlock_3.Text = MUIAddFavoritesWords[OK].ToString();
+            this._TextBlock_4.Text = MUIAddFavoritesWords[OK].ToString();
 
             if ((LanguageName.IndexOf("es") > -1) || (LanguageName.IndexOf("tr") > -1))
             {
@@ -410,23 +409,23 @@ namespace WebBrowserAppendControl
             
             string Cancel = "Cancel";
 
-            this.Btn_Cancel_Normal.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
-            this.TextBlock_3_Copy1.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
-            this.TextBlock_4_Copy1.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
+            this.Btn_Cancel_Normal.Text = MUIAddFavoritesWords[Cancel].ToString();
+            this.TextBlock_3_Copy1.Text = MUIAddFavoritesWords[Cancel].ToString();
+            this.TextBlock_4_Copy1.Text = MUIAddFavoritesWords[Cancel].ToString();
 
-            this.NewFavoriteDialog2_Btn_Cancel_Normal.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
-            this.NewFavoriteDialog2_TextBlock_3_Copy1.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
-            this.NewFavoriteDialog2_TextBlock_4_Copy1.Text = MUIAddFavoritesWords[Cancel.ToString()].ToString();
+            this.NewFavoriteDialog2_Btn_Cancel_Normal.Text = MUIAddFavoritesWords[Cancel].ToString();
+            this.NewFavoriteDialog2_TextBlock_3_Copy1.Text = MUIAddFavoritesWords[Cancel].ToString();
+            this.NewFavoriteDialog2_TextBlock_4_Copy1.Text = MUIAddFavoritesWords[Cancel].ToString();
 
 
             string Pleaseenteraname = "Pleaseenteraname";
 
-            _Pleaseenteraname = MUIAddFavoritesWords[Pleaseenteraname.ToString()].ToString();
-            this.TextBlock.Text = MUIAddFavoritesWords[Pleaseenteraname.ToString()].ToString();
+            _Pleaseenteraname = MUIAddFavoritesWords[Pleaseenteraname].ToString();
+            this.TextBlock.Text = MUIAddFavoritesWords[Pleaseenteraname].ToString();
 
             string FileNameNotAccept = "FileNameNotAccept";
 
-            _FileNameNotAccept = MUIAddFavoritesWords[FileNameNotAccept.ToString()].ToString();
+            _FileNameNotAccept = MUIAddFavoritesWords[FileNameNotAccept].ToString();
 
         }
 
@@ -942,8 +941,7 @@ namespace WebBrowserAppendControl
             // Only the ASCII space character is removed here. A name made only of spaces, such as
             // "   ", becomes empty and is rejected with the enter-a-name message. Tabs and other
             // whitespace are not removed.
-            string spacecheck = "";
-            spacecheck = text;
+            string spacecheck = text;
             while (spacecheck.Contains(" "))
             {
                 spacecheck = spacecheck.Replace(" ", "");
@@ -1053,15 +1051,14 @@ namespace WebBrowserAppendControl
             {
                 return 0;
             }
-            var tStdStr = Directory.GetDirectories(m_FavoritesPath);
-            if (tStdStr == null)
+            var subDirectories = Directory.GetDirectories(m_FavoritesPath);
+            if (subDirectories == null)
             {
                 return 0;
             }
-            IEnumerable<string> sortlist = null;
             // OrderBy with no comparer uses the default culture-sensitive string comparison.
             // Siblings are ordered that way, not by ordinal value.
-            sortlist = tStdStr.OrderBy(p => p);
+            IEnumerable<string> sortlist = subDirectories.OrderBy(p => p);
             foreach (var sDirFullName in sortlist)
             {
                 int pLevel = 0;

@@ -10,17 +10,17 @@ namespace WebBrowserAppendControl
     /// </summary>
     public partial class DirectoryGadget : UserControl
     {
-        public DirectoryGadget(int ComboBoxValue, string favoritePathTMP, string favoritePath)
+        public DirectoryGadget(int level, string favoriteTitle, string favoritePath)
         {
             InitializeComponent();
-            m_ComboBoxValue = ComboBoxValue;
-            m_FavoriteTitle = favoritePathTMP;
+            m_Level = level;
+            m_FavoriteTitle = favoriteTitle;
             m_FavoritePath = favoritePath;
             FolderTextBlock.Text = m_FavoriteTitle;
             // Indent by depth: XAML left margin shifted 20 per level past 1, so a depth-1 entry
             // keeps the XAML margin and depth 3 moves 40 right. Depth 0 or below moves it left of
             // the XAML position.
-            this.FolderGroupPathImage.Margin = new Thickness(this.FolderGroupPathImage.Margin.Left - 20 + 20 * (m_ComboBoxValue - 1), 0, 0, 0);
+            this.FolderGroupPathImage.Margin = new Thickness(this.FolderGroupPathImage.Margin.Left - 20 + 20 * (m_Level - 1), 0, 0, 0);
             // Must run after the image margin is set, since the title is placed 27 to the right of
             // the already shifted image, 3 down.
             this.FolderTextBlock.Margin = new Thickness(this.FolderGroupPathImage.Margin.Left + 27, 3, 0, 0);
@@ -87,7 +87,7 @@ namespace WebBrowserAppendControl
 
 
 
-        private int m_ComboBoxValue = 1;
+        private int m_Level = 1;
         private string m_FavoriteTitle = "";
         public string m_FavoritePath = "";
     }

@@ -14,15 +14,15 @@ namespace WebBrowserAppendControl
         /// <summary>
         /// This is the nesting level; level 1 means no extra indent.
         /// </summary>
-        int m_ComboBoxValue = 1;
+        int m_Level = 1;
         string m_FavoriteTitle = "";
         public string m_FavoritePath = "";
-        public FolderGadget(int ComboBoxValue, string favoritePathTMP, string favoritePath)
+        public FolderGadget(int level, string favoriteTitle, string favoritePath)
         {
             this.InitializeComponent();
 
-            this.m_ComboBoxValue = ComboBoxValue;
-            this.m_FavoriteTitle = favoritePathTMP;
+            this.m_Level = level;
+            this.m_FavoriteTitle = favoriteTitle;
             this.m_FavoritePath = favoritePath;
 
             FolderTextBlock.Text = m_FavoriteTitle;
@@ -30,7 +30,7 @@ namespace WebBrowserAppendControl
             // The image shifts 20 left and then 30 right per level past 1, so with a margin of 0,
             // level 1 gives -20 and level 3 gives 40.
             FolderGroupPathImage.Margin = new Thickness(
-                FolderGroupPathImage.Margin.Left - 20 + 30 * (m_ComboBoxValue-1)
+                FolderGroupPathImage.Margin.Left - 20 + 30 * (m_Level-1)
                 , 0, 0, 0);
             // The text sits 27 to the right of the image.
             FolderTextBlock.Margin = new Thickness(FolderGroupPathImage.Margin.Left + 27,3, 0, 0);
