@@ -287,8 +287,7 @@ namespace DownloadListBox
 
         private Material create_material()
         {
-            DiffuseMaterial material = new DiffuseMaterial();
-            return material;
+            return new DiffuseMaterial();
         }
 
         /// <summary>

@@ -165,7 +165,7 @@ namespace DraggableListGadgetControl
         {
 					// An entry is kept only if its snapshot file exists and its URL is non-empty
 					// and is not about:tabs or about:blank.
-					m_HistoryListTmp = ReadFavoritePage();
+					m_HistoryListTmp = ReadHistoryInXML();
 					for (int i = 0; i < m_HistoryListTmp.Count; i++)
 					{
 						if (!File.Exists(m_HistoryListTmp[i].sImageURL))
@@ -264,7 +264,7 @@ namespace DraggableListGadgetControl
           RecordHistoryInXML(m_HistoryList);
 					m_HistoryList.Clear();
 					m_HistoryListTmp.Clear();
-					m_HistoryListTmp = ReadFavoritePage();
+					m_HistoryListTmp = ReadHistoryInXML();
 					for (int i = 0; i < m_HistoryListTmp.Count; i++)
 					{
 						if (!File.Exists(m_HistoryListTmp[i].sImageURL))
@@ -418,7 +418,7 @@ namespace DraggableListGadgetControl
         private static void RecordHistoryInXML(List<CWebBrowserTag> m_HistoryList)
         {
 					bool Created;
-					// This mutex name is the same as in ReadFavoritePage, so reads and writes of
+					// This mutex name is the same as in ReadHistoryInXML, so reads and writes of
 					// the recent file are serialized across processes. The "Global\" prefix makes
 					// it visible across sessions, and the user name keeps each user's lock
 					// separate.
@@ -476,10 +476,10 @@ namespace DraggableListGadgetControl
 				}
 
 				/// <summary>
-				///  Read Favorite page
+				///  Read History in XML
 				/// </summary>
 				/// <returns></returns>
-				private static List<CWebBrowserTag> ReadFavoritePage()
+				private static List<CWebBrowserTag> ReadHistoryInXML()
 				{
 					bool Created;
 					mWebHistoryXMLMutex = new Mutex(false, @"Global\" + System.Environment.UserName + " AlririoWebBrowserXML", out Created);
@@ -847,8 +847,7 @@ namespace DraggableListGadgetControl
 					get
 					{
 						// Portrait means the primary screen is narrower than it is tall.
-						bool m_IsPortrait = SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
-						return m_IsPortrait;
+						return SystemParameters.PrimaryScreenWidth < SystemParameters.PrimaryScreenHeight;
 					}
 				}
 

@@ -374,7 +374,7 @@ namespace SharedUtilities
                 {
                     p = Marshal.AllocCoTaskMem(1024);
                     Marshal.GetNativeVariantForObject(level, p);
-                    olecmdTarget.Exec(IntPtr.Zero, (uint)SHDocVw.OLECMDID.OLECMDID_OPTICAL_ZOOM, (uint)SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, IntPtr.Zero, (IntPtr)p);
+                    olecmdTarget.Exec(IntPtr.Zero, (uint)SHDocVw.OLECMDID.OLECMDID_OPTICAL_ZOOM, (uint)SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DODEFAULT, IntPtr.Zero, p);
                     level = Marshal.GetObjectForNativeVariant(p);
                     // Freed and zeroed here so the finally block does not free it a second time;
                     // finally covers only the exception path.

@@ -678,7 +678,7 @@ namespace ListBoxControl3D
                 }
                 this.scrollBeam1.Width = scrollBase.ActualWidth;
                 double calculated = controlVisualGroup.Children.Count/2 + controlVisualGroup.Children.Count%2;
-                scrollBeam.Width = scrollBase.ActualWidth * ((double)maxViewableCount / (double)calculated);
+                scrollBeam.Width = scrollBase.ActualWidth * ((double)maxViewableCount / calculated);
             }
         }
 
@@ -838,8 +838,7 @@ namespace ListBoxControl3D
         
         private Material create_material()
         {
-            DiffuseMaterial material = new DiffuseMaterial();
-            return material;
+            return new DiffuseMaterial();
         }
         
         private void validate_scroll_bound()

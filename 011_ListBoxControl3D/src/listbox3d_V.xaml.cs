@@ -418,8 +418,7 @@ namespace ListBoxControl3D
 
         Material create_material()
         {
-            DiffuseMaterial material = new DiffuseMaterial();
-            return material;
+            return new DiffuseMaterial();
         }
 
         void validate_scroll_bound()
@@ -569,8 +568,7 @@ namespace ListBoxControl3D
 
             update_scrollbar_position();
 
-            bool left1 = ScrollFirstIndex > 0;
-            if (left1)
+            if (ScrollFirstIndex > 0)
             {
                 Arrow_L.Fill = highlightArrowBrush;
             }
@@ -581,8 +579,7 @@ namespace ListBoxControl3D
 
             // Lower arrow lights when entries lie past the page. For example, 6 entries at index 2
             // gives 4, which is not more than 4.
-            bool right1 = controlVisualGroup.Children.Count - ScrollFirstIndex > maxViewableCount;
-            if (right1)
+            if (controlVisualGroup.Children.Count - ScrollFirstIndex > maxViewableCount)
             {
                 Arrow_R.Fill = highlightArrowBrush;
             }
@@ -696,8 +693,7 @@ namespace ListBoxControl3D
 
             // Arrows are set here directly because the render handler returns early when the
             // offset does not change.
-            bool left1 = ScrollFirstIndex > 0;
-            if (left1)
+            if (ScrollFirstIndex > 0)
             {
                 Arrow_L.Fill = highlightArrowBrush;
             }
@@ -706,8 +702,7 @@ namespace ListBoxControl3D
                 Arrow_L.Fill = normalArrowBrush;
             }
 
-            bool right1 = controlVisualGroup.Children.Count - ScrollFirstIndex > maxViewableCount;
-            if (right1)
+            if (controlVisualGroup.Children.Count - ScrollFirstIndex > maxViewableCount)
             {
                 Arrow_R.Fill = highlightArrowBrush;
             }
