@@ -1,6 +1,6 @@
 // Stand-in for Internet Explorer's SHDocVw interop library (Interop.SHDocVw, the WebBrowser
 // ActiveX control's type library), which no package registry serves. It declares only the
-// members that SharedUtilities' WebBrowserHelper (006) and the journal clip window (013) use:
+// members that SharedUtilities' WebBrowserHelper and the MyJournalsNS clip window use:
 // the control's document, zoom command, address, status bar, Stop, and the two navigation
 // events. The real control is a renderer; nothing here rebuilds it.
 namespace SHDocVw

@@ -1,6 +1,6 @@
 // Stand-in for the Windows 7 multitouch .NET interop library (Windows7.Multitouch.dll with its
 // Handler, Manipulation and WPF parts), which no package registry serves. It holds only the
-// members ListBoxControl3D (010) calls: the digitizer query, the WPF stylus switch, the Point
+// members ListBoxControl3D's ListBox3D_H calls: the digitizer query, the WPF stylus switch, the Point
 // conversion and a manipulation processor that hands on to the framework's
 // System.Windows.Input.Manipulations.ManipulationProcessor2D.
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for Internet Explorer's mshtml interop library (Microsoft.mshtml, the HTML document
 // object model of the WebBrowser control), which no package registry serves. It declares only
-// the types and members that SharedUtilities' WebBrowserHelper (006) reads: the document, its
+// the types and members that SharedUtilities' WebBrowserHelper reads: the document, its
 // body or frame set, elements and their style, the window, its screen and the onscroll event.
 // The real library is a renderer; nothing here rebuilds it.
 namespace mshtml

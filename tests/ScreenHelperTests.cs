@@ -21,7 +21,7 @@ namespace FrontEnd.Tests
         [Fact]
         public void LayoutFile_GivesScreenZeroTheFirstArea_AndTheOtherScreenTheSecond()
         {
-            string file = Path.Combine(Path.GetTempPath(), "h009_layout_" + Guid.NewGuid().ToString("N") + ".xml");
+            string file = Path.Combine(Path.GetTempPath(), "screenhelper_layout_" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(file,
                 "<TOUCHENGINE><VALIDLAYOUT>1</VALIDLAYOUT><NUMSCREENS>2</NUMSCREENS>" +
                 "<SCREEN><SYSTEMINDEX>1</SYSTEMINDEX><UPPERLEFTX>0</UPPERLEFTX><UPPERLEFTY>800</UPPERLEFTY><WIDTH>1280</WIDTH><HEIGHT>700</HEIGHT></SCREEN>" +

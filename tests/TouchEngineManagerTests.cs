@@ -73,7 +73,7 @@ namespace FrontEnd.Tests
 
         public TouchEngineManagerTests()
         {
-            TouchEngineManager.GestureDirectory = Path.Combine(Path.GetTempPath(), "h009_gestures_" + Guid.NewGuid().ToString("N"));
+            TouchEngineManager.GestureDirectory = Path.Combine(Path.GetTempPath(), "touchengine_gestures_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(TouchEngineManager.GestureDirectory);
             SaveGesture();
             manager = new TouchEngineManager(false, true);
