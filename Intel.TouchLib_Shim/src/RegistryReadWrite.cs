@@ -162,14 +162,7 @@ namespace Intel.TouchLib_Shim
 
         public bool GetGestureOverride()
         {
-            string Key = m_strRootKeyName;
-            RegistryKey KeyRH = m_Key.OpenSubKey(Key);
-            if (KeyRH == null)
-                return false;
-            int iValue = (int)KeyRH.GetValue("GestureOverride", 0);
-            bool bOverride = iValue == 1;
-
-            return bOverride;
+            return ReadIntValue("GestureOverride", 0) == 1;
         }
         public bool GetTouchInvert(string DeviceName)
         {
