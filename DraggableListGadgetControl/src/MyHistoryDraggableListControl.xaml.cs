@@ -307,7 +307,7 @@ namespace DraggableListGadgetControl
 							m_HistoryXMLForBrowserList.RemoveAt(0);
 							m_HistoryInfoXMLForBrowserList.RemoveAt(0);
 						}
-						RecordHistoryInXMLForBrowser(m_HistoryXMLForBrowserList);
+						RecordHistoryInXMLForBrowser();
 						m_HistoryXMLForBrowserList.Clear();
 						m_HistoryInfoXMLForBrowserList.Clear();
 						m_HistoryInfoXMLForBrowserList = ReadHistoryInXMLForBrowser();
@@ -614,7 +614,7 @@ namespace DraggableListGadgetControl
 				/// <summary>
 				/// Rows are taken by index from m_HistoryInfoXMLForBrowserList up to its own count.
 				/// </summary>
-				private void RecordHistoryInXMLForBrowser(List<string> m_HistoryListForBrowser)
+				private void RecordHistoryInXMLForBrowser()
 				{
 					bool Created;
 					mWebHistoryXMLForBrowserMutex = new Mutex(false, @"Global\" + System.Environment.UserName + " HistoryXMLForBrowser", out Created);
