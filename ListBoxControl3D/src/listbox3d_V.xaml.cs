@@ -268,8 +268,16 @@ namespace ListBoxControl3D
         void ListBox3D_Unloaded(object sender, RoutedEventArgs e)
         {
             // CompositionTarget.Rendering is static and holds this control. Detaching on unload
-            // stops the per-frame work and that reference.
+            // stops the per-frame work and that reference; a later Loaded attaches it again.
             CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+            this.Loaded -= new RoutedEventHandler(ListBox3D_Reloaded);
+            this.Loaded += new RoutedEventHandler(ListBox3D_Reloaded);
+        }
+
+        void ListBox3D_Reloaded(object sender, RoutedEventArgs e)
+        {
+            CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
+            CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
         }
 
         void ScrollBar_SizeChanged(object sender, SizeChangedEventArgs e)
