@@ -37,6 +37,23 @@ namespace FrontEnd.Tests
             Assert.Equal(1, Assert.Single(debounced).id);
         }
 
+        // A report made from a box moves by the box centre, and its clone, like the clone of a
+        // report with no boxes, keeps values of its own.
+        [Fact]
+        public void GestureReport_FromABox_MovesByItsCentre_AndClonesApart()
+        {
+            GestureReport report = new GestureReport(1, 0, new BoundingBox(new TouchPoint(10, 4), new TouchPoint(2, 2), 0, 1, 1), GestureEventTypes.Grab, GestureAnalysisStateTypes.Identified, 1);
+            GestureReport copy = report.Clone();
+            report.Update(1, new BoundingBox(new TouchPoint(13, 4), new TouchPoint(2, 2), 0, 1, 1));
+            Assert.Equal(3f, report.CenterCurrent.delta.x);
+            Assert.Equal(0f, report.CenterCurrent.delta.y);
+            Assert.Equal(0f, copy.CenterCurrent.delta.x);
+
+            GestureReport gestureOnly = new GestureReport(2, 0, GestureEventTypes.Grab, GestureAnalysisStateTypes.Identified, 1).Clone();
+            Assert.Null(gestureOnly.BoundingBoxCurrent);
+            Assert.False(gestureOnly.CenterCurrent.fieldsValid);
+        }
+
         [Fact]
         public void PrincipleComponentAnalysis2D_GivesAxesBoxAndIntensityCentre()
         {

@@ -48,7 +48,7 @@ namespace Intel.TouchLib_Shim
             public LocationDescriptor(BoundingBox bb)
             {
                 fieldsValid = true;
-                location = bb.Pointer.Clone();
+                location = bb.Center.Clone();
                 delta = new TouchPoint(0, 0, 0);
                 theta = bb.BigLambdaVectorAngle;
                 deltaTheta = 0;
@@ -84,12 +84,10 @@ namespace Intel.TouchLib_Shim
             public LocationDescriptor Clone()
             {
                 LocationDescriptor temp = new LocationDescriptor();
-                // delta is shared with the source object, not cloned, so Update() calls on either
-                // one change both.
-                temp.delta = this.delta;
+                temp.delta = (this.delta == null) ? null : this.delta.Clone();
                 temp.deltaTheta = this.deltaTheta;
                 temp.fieldsValid = this.fieldsValid;
-                temp.location = this.location.Clone();
+                temp.location = (this.location == null) ? null : this.location.Clone();
                 temp.major = this.major;
                 temp.minor = this.minor;
                 temp.theta = this.theta;
@@ -211,8 +209,7 @@ namespace Intel.TouchLib_Shim
             GestureAnalysis = new GestureDescriptor(GestureType, GestureState, conf);
         }
         /// <summary>
-        /// The bounding boxes stay null, so Clone() on a report built this way throws when it
-        /// clones BoundingBoxCurrent.
+        /// The bounding boxes stay null, and so do they in a Clone() of a report built this way.
         /// </summary>
         public GestureReport(uint ID, int FrameCount, GestureEventTypes GestureType, GestureAnalysisStateTypes GestureState, double conf)
         {
@@ -275,8 +272,8 @@ namespace Intel.TouchLib_Shim
             tempGR.frameCount = this.frameCount;
             tempGR.reportID = this.reportID;
             tempGR.ReportState = this.ReportState;
-            tempGR.BoundingBoxCurrent = this.BoundingBoxCurrent.Clone();
-            tempGR.BoundingBoxOriginal = this.BoundingBoxOriginal.Clone();
+            tempGR.BoundingBoxCurrent = (this.BoundingBoxCurrent == null) ? null : this.BoundingBoxCurrent.Clone();
+            tempGR.BoundingBoxOriginal = (this.BoundingBoxOriginal == null) ? null : this.BoundingBoxOriginal.Clone();
             tempGR.CenterCurrent = this.CenterCurrent.Clone();
             tempGR.CenterOriginal = this.CenterOriginal.Clone();
             tempGR.KingPinCurrent = this.KingPinCurrent.Clone();
