@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using WebBrowserAppendControl;
 using Xunit;
 
@@ -42,6 +44,27 @@ namespace FrontEnd.Tests
             {
                 AddToMyFavorite.AddFavoritesForAutoComplete -= handler;
             }
+        }
+
+        // A dragged shortcut that can't be written in the folder it is dropped on is written back
+        // where it was: the first tick deleted it there.
+        [Fact]
+        public void DropOnFolder_ThatCantBeWritten_KeepsTheShortcut()
+        {
+            string dragged = Path.Combine(m_Folder, "News.url");
+            File.WriteAllText(dragged, "[InternetShortcut]");
+            // The constructor hooks the favourites view's WPF tiles, which Mono can't load.
+            AddToMyFavorite adder = (AddToMyFavorite)FormatterServices.GetUninitializedObject(typeof(AddToMyFavorite));
+            typeof(AddToMyFavorite).GetField("firsttime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(adder, true);
+            MethodInfo drop = typeof(AddToMyFavorite).GetMethod("FavoriteGadget_AddFavoriteToFolder", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo tick = typeof(AddToMyFavorite).GetMethod("m_AddFavoritesTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            drop.Invoke(adder, new object[] { "http://example.com/news", "News", Path.Combine(m_Folder, "no", "such"), dragged, "a.jpg" });
+            tick.Invoke(adder, new object[] { null, EventArgs.Empty });
+            tick.Invoke(adder, new object[] { null, EventArgs.Empty });
+
+            Assert.Equal(new[] { "[InternetShortcut]", "URL=http://example.com/news", "IconIndex=0" },
+                File.ReadAllLines(m_Folder + "\\News.url"));
         }
     }
 }

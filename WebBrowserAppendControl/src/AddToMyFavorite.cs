@@ -45,7 +45,8 @@ namespace WebBrowserAppendControl
         bool firsttime = true;
         /// <summary>
         /// This runs on two ticks: the first deletes the file at the dragged path and the second,
-        /// 500 ms later, writes the new shortcut and stops the timer.
+        /// 500 ms later, writes the new shortcut and stops the timer. A shortcut that can't be
+        /// written in the folder is written back at the dragged path.
         /// </summary>
         void m_AddFavoritesTimer_Tick(object sender, EventArgs e)
         {
@@ -66,6 +67,8 @@ namespace WebBrowserAppendControl
             else
             {
                 AddFavorites(m_FavoriteURL, m_FavoriteTitleNourl, m_FavoriteFolderPath, m_FavoriteImageURL);
+                if (!File.Exists(m_FavoriteFolderPath + "\\" + m_FavoriteTitleNourl + ".url") && !File.Exists(m_FavoriteURLPath))
+                    AddFavorites(m_FavoriteURL, Path.GetFileNameWithoutExtension(m_FavoriteURLPath), Path.GetDirectoryName(m_FavoriteURLPath), m_FavoriteImageURL);
                 firsttime = true;
                 m_AddFavoritesTimer.Stop();
             }
