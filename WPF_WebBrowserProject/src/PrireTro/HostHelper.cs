@@ -1529,7 +1529,8 @@ namespace PrireTro
         /// <summary>
         /// Back and Next follow the selected browser's history only once the browser has a parent.
         /// Stop is shown only while the page is loading, and Refresh only when it is complete.
-        /// Other states leave the buttons as they are.
+        /// Other states, and no selected browser (none, or the placeholder), leave the buttons as
+        /// they are.
         /// </summary>
         void UpdateBackNextBtnState()
         {
@@ -1545,6 +1546,8 @@ namespace PrireTro
                     }
                 }
 
+                if (currentItem == null || currentItem._CWebBrowser == null)
+                    return;
                 WebBrowserReadyState _state = (m_tabs.SelectedItem as TabItem)._CWebBrowser.ReadyState;
                 switch (_state)
                 {
@@ -1597,7 +1600,8 @@ namespace PrireTro
 
             }
 
-            (m_tabs.SelectedItem as TabItem).bActiveTabItem = false;
+            if (m_tabs.SelectedItem is TabItem)
+                (m_tabs.SelectedItem as TabItem).bActiveTabItem = false;
 
 
 
@@ -1606,7 +1610,11 @@ namespace PrireTro
             // the new tab goes in at index 2, giving [A, B, new, +].
             TabItem isAddItem = m_tabs.Items[m_tabs.Items.Count - 1] as TabItem;
             if (isAddItem == null)
+            {
+                if (WM_Win32.bIsSR)
+                    m_AddItemMutex.ReleaseMutex();
                 return;
+            }
 
             int iIndex;
             if (isAddItem.bIsAddNewTab)
@@ -1801,12 +1809,11 @@ namespace PrireTro
         /// <summary>
         /// With a placeholder, a single real tab means Count 2; without one, it means Count 1. At
         /// that count, deleting is disabled and the only tab has no close button. With more tabs,
-        /// only the selected tab shows a close button. Items must not be empty, because the last
-        /// index is read directly.
+        /// only the selected tab shows a close button. With no items nothing changes.
         /// </summary>
         public void CheckLastItemCloseButton()
         {
-            if (m_tabs != null)
+            if (m_tabs != null && m_tabs.Items.Count > 0)
             {
                 TabItem tmpItem = (m_tabs.Items[m_tabs.Items.Count - 1] as TabItem);
 
@@ -2027,14 +2034,20 @@ namespace PrireTro
 
         /// <summary>
         /// A close that did not come from CloseSmartPanel (IsEnabled is still true) is turned into
-        /// close-and-recreate. This way a hidden panel is always ready for the next pop-up.
+        /// close-and-recreate. This way a hidden panel is always ready for the next pop-up. A
+        /// closing window can't be closed again, so that close is cancelled and the
+        /// close-and-recreate runs once Closing has returned.
         /// </summary>
         void m_SmartPanel_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (this != null && m_SmartPanel.IsEnabled)
             {
-                CloseSmartPanel();
-                SetSmartPanelEvent(m_WPF_WebBrowser);
+                e.Cancel = true;
+                m_SmartPanel.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    CloseSmartPanel();
+                    SetSmartPanelEvent(m_WPF_WebBrowser);
+                }));
             }
         }
 
